@@ -1,0 +1,23 @@
+#!/usr/bin/env bash
+# Builds every project of the solution and runs all tests under Mono (Xvfb gives Windows Forms a display).
+set -eo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+dotnet build Brinotia.slnx -nologo -v q
+if [ -z "${DISPLAY:-}" ]; then
+  Xvfb :99 -screen 0 1280x1024x24 >/dev/null 2>&1 &
+  export DISPLAY=:99
+  sleep 1
+fi
+runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+cd tests/bin/Debug
+set +e
+mono "$runner" Tests.dll -noshadow -parallel none "$@" | tee /tmp/xunit-summary.txt
+rc=${PIPESTATUS[0]}
+set -e
+line=$(grep -E "Total: [0-9]+" /tmp/xunit-summary.txt | tail -1)
+total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$line")
+bad=$(( $(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$line") + $(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$line") ))
+skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$line")
+echo "$(( total - bad - skipped )) passed, $bad failed, $skipped skipped"
+exit $rc
