@@ -15,7 +15,7 @@ set +e
 mono "$runner" Tests.dll -noshadow -parallel none "$@" | tee /tmp/xunit-summary.txt
 rc=${PIPESTATUS[0]}
 set -e
-line=$(grep -E "Total: [0-9]+" /tmp/xunit-summary.txt | tail -1)
+line=$(grep -aE "Total: [0-9]+" /tmp/xunit-summary.txt | tail -1)
 total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$line")
 bad=$(( $(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$line") + $(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$line") ))
 skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$line")
