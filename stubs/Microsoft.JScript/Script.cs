@@ -5,9 +5,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Acornima.Ast;
 using Jint;
 using Jint.Native;
@@ -234,6 +236,7 @@ var __type = function (t, get, set, call, make) {
 			if (Convert.IsUndefined(o)) return JsValue.Undefined;
 			if (o is JsValue) return (JsValue)o;
 			if (o is JSObject) return ((JSObject)o).value;
+			if (o is GlobalScope) return js.Global;
 			if (o is string || o is char) return new JsString(o.ToString());
 			if (o is bool) return (bool)o ? JsBoolean.True : JsBoolean.False;
 			if (Convert.IsNumber(o)) return new JsNumber(Convert.ToNumber(o));
@@ -278,6 +281,8 @@ var __type = function (t, get, set, call, make) {
 		internal object Evaluate(string code)
 		{
 			StackFrame frame = vsa.ScriptObjectStackTop() as StackFrame;
+			// JScript's import statement names a namespace for the rest of the engine's life.
+			code = Regex.Replace(code, @"(?m)^[ \t]*import[ \t]+([\w.]+)[ \t]*;?[ \t\r]*$", m => { Import.JScriptImport(m.Groups[1].Value, vsa); return ""; });
 			FrameScope scope = null;
 			JsValue saved = js.Global.Get("__frame");
 			try
@@ -330,10 +335,22 @@ var __type = function (t, get, set, call, make) {
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 		static readonly HashSet<string> namespaces = new HashSet<string>();
 
+		// Loads the assembly a namespace lives in: one of that name (or a prefix of it) from the
+		// application folder or the framework.
 		internal static void LoadNamespaceAssembly(string ns)
 		{
 			for (string n = ns; n.Length > 0; n = n.Contains(".") ? n.Substring(0, n.LastIndexOf('.')) : "")
-				try { if (Assembly.LoadWithPartialName(n) != null) return; } catch (Exception) { }
+			{
+				bool found = false;
+				try
+				{
+					foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, n + "*.dll"))
+						if (Path.GetFileName(f).StartsWith(n + ".")) { Assembly.LoadFrom(f); found = true; }
+				}
+				catch (Exception) { }
+				try { found |= Assembly.LoadWithPartialName(n) != null; } catch (Exception) { }
+				if (found) return;
+			}
 		}
 
 		// The public type of this full name, or the name itself when it is a namespace, or null.
