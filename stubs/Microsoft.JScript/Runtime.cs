@@ -24,6 +24,7 @@ namespace Microsoft.JScript.Vsa
 		internal ScriptHost Host { get { return host ?? (host = new ScriptHost(this)); } }
 		public ObjectConstructor GetOriginalObjectConstructor() { return new ObjectConstructor(this); }
 		public ArrayConstructor GetOriginalArrayConstructor() { return new ArrayConstructor(this); }
+		public GlobalScope GetGlobalScope() { return global; }
 		public ScriptObject ScriptObjectStackTop() { return scopes.Peek(); }
 		public void PushScriptObject(ScriptObject obj) { scopes.Push(obj); }
 		public ScriptObject PopScriptObject() { return scopes.Count > 1 ? scopes.Pop() : scopes.Peek(); }
@@ -67,6 +68,7 @@ namespace Microsoft.JScript
 		public GlobalScope(GlobalScope parent, VsaEngine engine) : base(engine) { this.parent = parent; }
 		public virtual object GetMemberValue(string name, int lexlevel) { return engine.Host.LookupGlobal(name); }
 		public virtual object GetDefaultThisObject() { return this; }
+		public object GetObject() { return this; }
 	}
 
 	public sealed class JSLocalField
