@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 using Microsoft.JScript.Vsa;
 
 namespace Microsoft.JScript.Vsa
@@ -10,12 +11,18 @@ namespace Microsoft.JScript.Vsa
 	public class VsaEngine
 	{
 		static VsaEngine shared;
-		internal readonly Stack<ScriptObject> scopes = new Stack<ScriptObject>();
+		// Each thread has its own scope stack (a BackgroundWorker's handler pushes its frame there).
+		readonly ThreadLocal<Stack<ScriptObject>> stacks;
+		Stack<ScriptObject> scopes { get { return stacks.Value; } }
 		internal readonly List<string> imports = new List<string>();
 		internal readonly GlobalScope global;
 		ScriptHost host;
 
-		VsaEngine() { global = new GlobalScope(null, this); scopes.Push(global); }
+		VsaEngine()
+		{
+			global = new GlobalScope(null, this);
+			stacks = new ThreadLocal<Stack<ScriptObject>>(() => new Stack<ScriptObject>(new ScriptObject[] { global }));
+		}
 
 		// One engine serves the whole process, so every caller sees the same script globals.
 		public static VsaEngine CreateEngine() { lock (typeof(VsaEngine)) return shared ?? (shared = new VsaEngine()); }
