@@ -30,9 +30,9 @@ public partial class Program
         Process process;
 
         Lbc.Init();
-        // When CodeFile returns true the program ends here, before the single-instance check and
+        // When a code file was named the program ends here, before the single-instance check and
         // before any prompt is shown.
-        if ( Lbc.CodeFile() )
+        if ( Lbc.CodeFile != "" )
             return;
 
         // if another instance is already running, activate it instead
@@ -396,7 +396,7 @@ public partial class Program
                     }
                     break;
                 case "events":
-                    events( sRest );
+                    events( oRest );
                     break;
                 case "constructors":
                     constructors( oRest );

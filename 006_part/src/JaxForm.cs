@@ -98,35 +98,12 @@ public class ScriptRunnerScope : Microsoft.JScript.GlobalScope {
     return null;
   }
 }
-[Serializable()]
-public class Program : Microsoft.JScript.INeedEngine {
-  /// <summary>
-  /// This field is not serialized. After deserialization it is null, and GetEngine creates a fresh
-  /// engine.
-  /// </summary>
-  [NonSerialized()]
-  private Microsoft.JScript.Vsa.VsaEngine vsaEngine;
+public partial class Program {
   static Program() {
-  }
-  [STAThreadAttribute()]
-  public static void Main() {
   }
   public static System.String GetTemplateSource() {
     return "STAThreadAttribute()\r\nstatic function Main() {\r\n}";
   }
   private void InitializeInstance() {
-  }
-  public Program() {
-    this.InitializeInstance();
-  }
-  Microsoft.JScript.Vsa.VsaEngine Microsoft.JScript.INeedEngine.GetEngine() {
-    // The engine is created lazily on first request; SetEngine can replace it.
-    if ((object)this.vsaEngine == null) {
-      this.vsaEngine = Microsoft.JScript.Vsa.VsaEngine.CreateEngine();
-    }
-    return this.vsaEngine;
-  }
-  void Microsoft.JScript.INeedEngine.SetEngine(Microsoft.JScript.Vsa.VsaEngine engine) {
-    this.vsaEngine = engine;
   }
 }
