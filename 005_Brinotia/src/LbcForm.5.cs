@@ -174,14 +174,14 @@ namespace Brinotia {
         Microsoft.JScript.Vsa.VsaEngine Microsoft.JScript.INeedEngine.GetEngine() {
             // The engine is created lazily on first use and then reused. SetEngine can replace it,
             // and any later frames use the new engine.
-            if (ab == null) {
-                ab = Microsoft.JScript.Vsa.VsaEngine.CreateEngineWithType(typeof(LbcForm).TypeHandle);
+            if (vsaEngine == null) {
+                vsaEngine = Microsoft.JScript.Vsa.VsaEngine.CreateEngineWithType(typeof(LbcForm).TypeHandle);
             }
-            return ab;
+            return vsaEngine;
         }
         
         void Microsoft.JScript.INeedEngine.SetEngine(Microsoft.JScript.Vsa.VsaEngine oEngine) {
-            ab = oEngine;
+            vsaEngine = oEngine;
         }
     }
 }

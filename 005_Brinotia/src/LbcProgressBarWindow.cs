@@ -50,7 +50,7 @@ namespace Brinotia {
         }
 
         /// <summary>
-        /// Receives events by name. "Load" sets Result to true; a click on Button_Close sets Result
+        /// Receives events by name. "Load" sets Result to true; a click on Button_Closing sets Result
         /// to false before closing, so callers can tell a user close from a normal run.
         /// </summary>
         public virtual void HandleProgressBarWindow(object sEvent, object oSender, object oArgs) {
@@ -66,9 +66,9 @@ namespace Brinotia {
                 LateBinding name = new LateBinding("Name");
                 name.obj = Microsoft.JScript.Convert.ToObject(oSender, ((Microsoft.JScript.INeedEngine)this).GetEngine());
                 object oSenderName = name.GetNonMissingValue();
-                // Strict equality means only a Name of exactly "Button_Close" closes the window;
+                // Strict equality means only a Name of exactly "Button_Closing" closes the window;
                 // other clicks fall through to the break.
-                if (Microsoft.JScript.StrictEquality.JScriptStrictEquals(oSenderName, "Button_Close")) {
+                if (Microsoft.JScript.StrictEquality.JScriptStrictEquals(oSenderName, "Button_Closing")) {
                     Result = false;
                     this.Close();
                     return;
@@ -78,7 +78,7 @@ namespace Brinotia {
         }
         
         public static string HandleProgressBarWindowSource() {
-            return "function HandleProgressBarWindow(sEvent, oSender, oArgs) {\r\n// Custom event handler for ProgressBarWindow\r\n\r\nswitch (sEvent) {\r\ncase \'Load\' :\r\nthis.Result = true\r\nreturn\r\ncase \'Click\' :\r\nswitch(oSender.Name) {\r\ncase \'Button_Close\' :\r\n// this.Dispose()\r\nthis.Result = false\r\nthis.Close()\r\nreturn\r\n} // oSender.Name\r\n} // sEvent\r\n}";
+            return "function HandleProgressBarWindow(sEvent, oSender, oArgs) {\r\n// Custom event handler for ProgressBarWindow\r\n\r\nswitch (sEvent) {\r\ncase \'Load\' :\r\nthis.Result = true\r\nreturn\r\ncase \'Click\' :\r\nswitch(oSender.Name) {\r\ncase \'Button_Closing\' :\r\n// this.Dispose()\r\nthis.Result = false\r\nthis.Close()\r\nreturn\r\n} // oSender.Name\r\n} // sEvent\r\n}";
         }
         
         /// <summary>
