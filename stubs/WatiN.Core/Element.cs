@@ -19,7 +19,8 @@ namespace WatiN.Core
 			get
 			{
 				if (Node.Name == "select") { var o = Node.Descendants("option").FirstOrDefault(n => n.Attributes.Contains("selected")) ?? Node.Descendants("option").FirstOrDefault(); return o == null ? null : Option(o); }
-				return Node.Attributes.Contains("value") || Node.Name != "textarea" ? Node.GetAttributeValue("value", null) : HtmlEntity.DeEntitize(Node.InnerText);
+				if (Node.Name == "textarea" && !Node.Attributes.Contains("value")) return HtmlEntity.DeEntitize(Node.InnerText);
+				return Node.GetAttributeValue("value", Node.Name != "input" ? null : Type == "checkbox" || Type == "radio" ? "on" : "");
 			}
 		}
 
