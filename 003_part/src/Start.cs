@@ -10,9 +10,7 @@ public class Start
 	public static void Main()
 	{
 		VsaEngine engine = VsaEngine.CreateEngine();
-		GlobalScope scope = new ScriptRunnerScope((GlobalScope)engine.GetGlobalScope().GetObject());
-		engine.PushScriptObject(scope);
 		StackFrame.PushStackFrameForMethod(new Program(), new JSLocalField[0], engine);
-		((ScriptRunnerScope)scope).RunScript();
+		new ScriptRunnerScope(new GlobalScope(null, engine)).RunScript();
 	}
 }
