@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 using Microsoft.JScript.Vsa;
 
 namespace Microsoft.JScript.Vsa
@@ -10,12 +11,18 @@ namespace Microsoft.JScript.Vsa
 	public class VsaEngine
 	{
 		static VsaEngine shared;
-		internal readonly Stack<ScriptObject> scopes = new Stack<ScriptObject>();
+		// Each thread has its own scope stack (a BackgroundWorker's handler pushes its frame there).
+		readonly ThreadLocal<Stack<ScriptObject>> stacks;
+		Stack<ScriptObject> scopes { get { return stacks.Value; } }
 		internal readonly List<string> imports = new List<string>();
 		internal readonly GlobalScope global;
 		ScriptHost host;
 
-		VsaEngine() { global = new GlobalScope(null, this); scopes.Push(global); }
+		VsaEngine()
+		{
+			global = new GlobalScope(null, this);
+			stacks = new ThreadLocal<Stack<ScriptObject>>(() => new Stack<ScriptObject>(new ScriptObject[] { global }));
+		}
 
 		// One engine serves the whole process, so every caller sees the same script globals.
 		public static VsaEngine CreateEngine() { lock (typeof(VsaEngine)) return shared ?? (shared = new VsaEngine()); }
@@ -24,6 +31,7 @@ namespace Microsoft.JScript.Vsa
 		internal ScriptHost Host { get { return host ?? (host = new ScriptHost(this)); } }
 		public ObjectConstructor GetOriginalObjectConstructor() { return new ObjectConstructor(this); }
 		public ArrayConstructor GetOriginalArrayConstructor() { return new ArrayConstructor(this); }
+		public GlobalScope GetGlobalScope() { return global; }
 		public ScriptObject ScriptObjectStackTop() { return scopes.Peek(); }
 		public void PushScriptObject(ScriptObject obj) { scopes.Push(obj); }
 		public ScriptObject PopScriptObject() { return scopes.Count > 1 ? scopes.Pop() : scopes.Peek(); }
@@ -67,6 +75,7 @@ namespace Microsoft.JScript
 		public GlobalScope(GlobalScope parent, VsaEngine engine) : base(engine) { this.parent = parent; }
 		public virtual object GetMemberValue(string name, int lexlevel) { return engine.Host.LookupGlobal(name); }
 		public virtual object GetDefaultThisObject() { return this; }
+		public object GetObject() { return this; }
 	}
 
 	public sealed class JSLocalField
