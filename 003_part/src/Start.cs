@@ -11,6 +11,6 @@ public class Start
 	{
 		VsaEngine engine = VsaEngine.CreateEngine();
 		StackFrame.PushStackFrameForMethod(new Program(), new JSLocalField[0], engine);
-		new ScriptRunnerScope(new GlobalScope(null, engine)).RunScript();
+		new ScriptRunnerScope((GlobalScope)engine.GetGlobalScope().GetObject()).RunScript();
 	}
 }
