@@ -3,7 +3,7 @@
 var dlg = new LbcForm("Example", null, null)
 var txtName = dlg.AddInputBox("Name", "")
 var lstColor = dlg.AddPickBox("Color", ["Red", "Green", "Blue"], false, 0)
-var aButtons = dlg.CompleteDialog(["OK", "Cancel"], 0)
+var aButtons = dlg.CompleteDialog(["OK", "Cancel"], null)
 aButtons[0].DialogResult = DialogResult.OK
 if (dlg.ShowDialog() == DialogResult.OK) {
 	print("Name: " + txtName.Text)
