@@ -9,13 +9,14 @@ if [ -z "${DISPLAY:-}" ]; then
   export DISPLAY=:99
   sleep 1
 fi
+summary=$(mktemp)
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 cd tests/bin/Debug
 set +e
-mono "$runner" Tests.dll -noshadow -parallel none "$@" | tee /tmp/xunit-summary.txt
+mono "$runner" Tests.dll -noshadow -parallel none "$@" | tee "$summary"
 rc=${PIPESTATUS[0]}
 set -e
-line=$(grep -aE "Total: [0-9]+" /tmp/xunit-summary.txt | tail -1)
+line=$(grep -aE "Total: [0-9]+" "$summary" | tail -1)
 total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$line")
 bad=$(( $(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$line") + $(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$line") ))
 skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$line")
