@@ -73,7 +73,7 @@ public partial class MdiFrame : Form
         };
         commands[this.menuMiscFormatCode] = () =>
         {
-            var code = RunProgram("astyle", App.ReadOption("FormatCodeOptions", "--style=allman"), SelectionOrDocument().Replace("\r", ""));
+            var code = RunProgram("astyle", "--lineend=linux " + App.ReadOption("FormatCodeOptions", "--style=allman"), SelectionOrDocument().Replace("\r", ""));
             if (code.Length == 0) throw Stop("Not formatted");
             ReplaceSelectionOrDocument(code.Replace("\r", ""));
             Say("Formatted");

@@ -43,7 +43,7 @@ public partial class MdiFrame : Form
             var key = keys[Pick("Option", keys, true, "No options")];
             var value = Lbc.DialogInput(Title, key, App.ReadOption(key, ""));
             if (value == null) throw Stop("Cancelled");
-            App.WriteOption(key, value);
+            Ini.WriteQuote(App.ConfigFile, "Options", key, value);
             Say(key + "=" + value);
         };
         commands[this.menuMiscManualOptions] = () => { OpenFile(App.ConfigFile); Say("EdSharp.ini"); };
