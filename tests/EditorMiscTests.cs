@@ -213,4 +213,160 @@ public class EditorMiscTests
             Assert.Equal("int f()\n{\n    if(x)\n    {\n        y();\n    }\n}", ed.Box.Text.TrimEnd());
         }
     }
+
+    [Fact]
+    public void StandInsRecordLookupRunTranslateFoldersAndBurn()
+    {
+        using (var ed = new EditorHarness())
+        {
+            ed.NewDocument("mail bob@example.org or see www.example.org/x.");
+            ed.Box.Select(8, 0);
+            Assert.Equal("Run mailto:bob@example.org", ed.Run("Run at Cursor"));
+            ed.Box.Select(30, 0);
+            ed.Run("Run at Cursor");
+            Assert.Equal("shell open http://www.example.org/x", DesktopShell.Requests.Last());
+            ed.Box.Select(0, 0);
+            ed.Run("Lookup Term");
+            Assert.Equal("shell open https://en.wiktionary.org/wiki/mail", DesktopShell.Requests.Last());
+            ed.Box.Select(2, 0);
+            Assert.Equal("No address at cursor", ed.Run("Run at Cursor"));
+            Answer("French");
+            Assert.Equal("Translated to French", ed.Run("Translate Language"));
+            Assert.Equal("mail bob@example.org or see www.example.org/x.", ed.Box.Text);
+            Assert.StartsWith("translate French", TranslationService.Requests.Last());
+            Answer(1);
+            Assert.Equal("Explorer " + ed.Dir, ed.Run("Explorer Folder"));
+            Answer(2);
+            ed.Run("Command Prompt");
+            Assert.Equal("cmd open " + Directory.GetCurrentDirectory(), CommandPrompt.Requests.Last());
+            File.WriteAllText(Path.Combine(ed.Dir, "a.txt"), "a");
+            ed.Box.Text = Path.Combine(ed.Dir, "a.txt") + "\n";
+            Assert.Equal("Burned 1 files", ed.Run("Burn to CD"));
+            Assert.Equal("burn " + Path.Combine(ed.Dir, "a.txt"), DiscBurner.Requests.Last());
+            Assert.Contains("burn ", File.ReadAllText(Path.Combine(ed.Dir, "StandIns.log")));
+            ed.Box.Text = "nothing.txt";
+            Assert.Equal("No file nothing.txt", ed.Run("Burn to CD"));
+        }
+    }
+
+    [Fact]
+    public void HtmlFormatAndTextContentsUseSections()
+    {
+        using (var ed = new EditorHarness())
+        {
+            ed.NewDocument("Intro\nfirst & line\n\nsecond\n\fUsage\nrun it");
+            Assert.Equal("2 headings", ed.Run("Text Contents"));
+            Assert.StartsWith("Contents\nIntro\nUsage\n\fIntro\n", ed.Box.Text);
+            ed.Box.Text = ed.Box.Text.Substring(22);
+            ed.Run("HTML Format");
+            Assert.Contains("<body>\n<h2>Intro</h2>\n<p>first &amp; line</p>\n<p>second</p>\n<h2>Usage</h2>\n<p>run it</p>\n</body>", ed.Box.Text);
+        }
+    }
+
+    [Fact]
+    public void TextConvertAndCombineReadRichTextAndHtml()
+    {
+        using (var ed = new EditorHarness())
+        {
+            var rtf = Path.Combine(ed.Dir, "a.rtf");
+            var htm = Path.Combine(ed.Dir, "b.htm");
+            File.WriteAllText(rtf, @"{\rtf1\ansi{\fonttbl{\f0 Arial;}}\f0 Rich\par text}");
+            File.WriteAllText(htm, "<html><head><style>p{}</style></head><body><h1>Head</h1><p>A &lt;b&gt; para</p></body></html>");
+            ed.NewDocument(rtf + "\n" + htm + "\n");
+            Assert.Equal("Converted 2 files", ed.Run("Text Convert"));
+            Assert.Equal("Head\nA <b> para", File.ReadAllText(Path.Combine(ed.Dir, "b.txt")));
+            Assert.Equal("Combined 2 files", ed.Run("Text Combine"));
+            Assert.Equal("Rich\ntext\nHead\nA <b> para", ed.Box.Text);
+        }
+    }
+
+    [Fact]
+    public void YieldAndExtractWithRegularExpression()
+    {
+        using (var ed = new EditorHarness())
+        {
+            ed.NewDocument("a1 b22 c333");
+            Answer(@"\d+");
+            Assert.Equal("3 matches", ed.Run("Yield with Regular Expression"));
+            Answer("x");
+            Assert.Equal("No match", ed.Run("Yield with Regular Expression"));
+            Answer("");
+            Assert.Equal("Cancelled", ed.Run("Extract with Regular Expression"));
+            Answer(@"\d{2,}");
+            ed.Run("Extract with Regular Expression");
+            Assert.Equal("22\n333", ed.Box.Text);
+        }
+    }
+
+    [Fact]
+    public void TransformFilesAppliesFindReplaceLines()
+    {
+        using (var ed = new EditorHarness())
+        {
+            var file = Path.Combine(ed.Dir, "t.txt");
+            File.WriteAllText(file, "red fox");
+            File.WriteAllText(Path.Combine(ed.Dir, "rules.txt"), "red=blue\nfox=cat\\n\n");
+            ed.NewDocument(file);
+            Answer(Path.Combine(ed.Dir, "rules.txt"));
+            Assert.Equal("Transformed 1 files", ed.Run("Transform Files"));
+            Assert.Equal("blue cat\n", File.ReadAllText(file));
+        }
+    }
+
+    [Fact]
+    public void CompilerCommandsRunMcsAndPromptCommands()
+    {
+        using (var ed = new EditorHarness())
+        {
+            var file = Path.Combine(ed.Dir, "Hello.cs");
+            File.WriteAllText(file, "class Hello\n{\n    static void Main() { }\n    int x = ;\n}\n");
+            ed.Frame.OpenFile(file);
+            Assert.Equal("No compile command for Default", ed.Run("Compile"));
+            Answer("CSharp");
+            Assert.Equal("Compiler CSharp", ed.Run("Pick Compiler"));
+            Assert.Contains("error CS1525", ed.Run("Compile"));
+            Assert.Equal(ed.Box.GetFirstCharIndexFromLine(3), ed.Box.SelectionStart);
+            ed.Run("Review Output");
+            Assert.Contains("Hello.cs(4,12): error", ed.Box.Text);
+            ed.Frame.OpenFile(file);
+            ed.Box.Text = ed.Box.Text.Replace("int x = ;", "");
+            ed.Run("Compile");
+            Assert.True(File.Exists(Path.Combine(ed.Dir, "Hello.exe")));
+            Assert.Equal("Environment csharp", ed.Run("Go to Environment"));
+            Assert.Equal("shell open csharp", DesktopShell.Requests.Last());
+            Answer("echo one; echo two >&2");
+            Assert.Equal("one\ntwo", ed.Run("Prompt Command"));
+            Answer("true");
+            Assert.Equal("No output", ed.Run("Prompt Command"));
+        }
+    }
+
+    [Fact]
+    public void WebDownloadAndWebClientUtilitiesUseHttp()
+    {
+        var before = Directory.GetCurrentDirectory();
+        using (var ed = new EditorHarness())
+        using (var server = new UpdateServer(Directory.CreateDirectory(Path.Combine(ed.Dir, "site")).FullName, 8761))
+        {
+            try
+            {
+                File.WriteAllText(Path.Combine(ed.Dir, "site", "index.html"), "<a href=\"a.txt\">A</a> <a href='/b.txt'>B</a> <a href=\"mailto:x@y.z\">m</a>");
+                File.WriteAllText(Path.Combine(ed.Dir, "site", "a.txt"), "aaa");
+                File.WriteAllText(Path.Combine(ed.Dir, "site", "b.txt"), "bbb");
+                Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(ed.Dir, "down")).FullName);
+                Answer(server.Url, "All links");
+                Assert.Equal("Downloaded 2 files", ed.Run("Web Download"));
+                Assert.Equal("bbb", File.ReadAllText(Path.Combine(ed.Dir, "down", "b.txt")));
+                Answer(server.Url + "a.txt");
+                Assert.Equal("No links", ed.Run("Web Download"));
+                Brinotia.Ini.WriteValue(EdSharp.App.ConfigFile, "WebClientUtilities", "Get A", "curl -s " + server.Url + "a.txt");
+                Answer("Get A");
+                Assert.Equal("aaa", ed.Run("Web Client Utilities"));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(before);
+            }
+        }
+    }
 }

@@ -124,7 +124,7 @@ public partial class MdiFrame : Form
             var command = CompilerValue("Compile");
             if (doc.FilePath.Length == 0) throw Stop("No file");
             if (command.Length == 0) throw Stop("No compile command for " + CompilerName);
-            if (doc.Modified) doc.Save(doc.FilePath);
+            doc.Save(doc.FilePath);
             lastOutput = CommandPrompt.Run(command.Replace("%1", doc.FilePath), Path.GetDirectoryName(doc.FilePath)).Trim();
             var pattern = CompilerValue("ErrorPattern");
             var error = Regex.Match(lastOutput, pattern.Length == 0 ? "$^" : pattern);

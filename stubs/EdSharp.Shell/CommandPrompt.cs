@@ -10,18 +10,17 @@ public static class CommandPrompt
 {
     public static readonly List<string> Requests = new List<string>();
 
-    // Runs sCommand in sFolder and returns what it wrote (output, then errors).
+    // Runs sCommand in sFolder and returns what it wrote (output and errors, as a console shows them).
     public static string Run(string sCommand, string sFolder)
     {
         DesktopShell.Record(Requests, "cmd /c " + sCommand);
-        var sQuoted = "\"" + sCommand.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
-        var info = new ProcessStartInfo("/bin/sh", "-c " + sQuoted) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = sFolder };
+        var sQuoted = "\"exec 2>&1; " + sCommand.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+        var info = new ProcessStartInfo("/bin/sh", "-c " + sQuoted) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = sFolder };
         using (var process = Process.Start(info))
         {
-            var sErrors = process.StandardError.ReadToEndAsync();
             var sOutput = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
-            return sOutput + sErrors.Result;
+            return sOutput;
         }
     }
 
