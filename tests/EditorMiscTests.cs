@@ -369,4 +369,40 @@ public class EditorMiscTests
             }
         }
     }
+
+    [Fact]
+    public void PathToClipboardAndPathList()
+    {
+        using (var ed = new EditorHarness())
+        {
+            var file = Path.Combine(ed.Dir, "p.txt");
+            File.WriteAllText(file, "p");
+            ed.NewDocument("new");
+            Assert.Equal("No file", ed.Run("Path to Clipboard"));
+            ed.Frame.OpenFile(file);
+            Assert.Equal(file, ed.Run("Path to Clipboard"));
+            Assert.Equal(file, Clipboard.GetText());
+            Answer(Path.Combine(ed.Dir, "*.txt"));
+            Assert.Equal("1 paths", ed.Run("Path List"));
+            Assert.Equal(file, ed.Box.Text);
+            Answer(Path.Combine(ed.Dir, "*.none"));
+            Assert.Equal("No match", ed.Run("Path List"));
+        }
+    }
+
+    [Fact]
+    public void SetDefaultFontAndColorAppliesToAllWindows()
+    {
+        using (var ed = new EditorHarness())
+        {
+            var first = ed.NewDocument("one");
+            ed.NewDocument("two");
+            var family = System.Drawing.FontFamily.Families[0].Name;
+            Answer(family, "14", "Navy");
+            Assert.Equal(family + " 14 Navy", ed.Run("Set Default Font and Color"));
+            Assert.Equal(14, first.Box.Font.Size);
+            Assert.Equal("Navy", first.Box.ForeColor.Name);
+            Assert.Equal(family + ",14", EdSharp.App.ReadOption("DefaultFont", ""));
+        }
+    }
 }

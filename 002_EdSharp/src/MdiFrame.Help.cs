@@ -7,6 +7,9 @@ using System.Windows.Forms;
 using Brinotia;
 using EdSharp.Shell;
 
+// The version About says (and Changes.txt lists).
+[assembly: AssemblyVersion("1.0.0.0")]
+
 namespace EdSharp
 {
 public partial class MdiFrame : Form

@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using EdSharp.Shell;
+using Xunit;
+
+public class EditorHelpTests
+{
+    [Fact]
+    public void AboutSaysNameVersionAndDate()
+    {
+        using (var ed = new EditorHarness())
+        {
+            Assert.StartsWith("EdSharp version 1.0.0.0, ", ed.Run("About"));
+        }
+    }
+
+    [Fact]
+    public void DocumentationAndHistoryOfChangesOpenTheShippedFiles()
+    {
+        using (var ed = new EditorHarness())
+        {
+            Assert.Equal("Documentation", ed.Run("Documentation"));
+            Assert.EndsWith("EdSharp.htm", DesktopShell.Requests.Last());
+            Assert.True(File.Exists(DesktopShell.Requests.Last().Substring("shell open ".Length)));
+            ed.Run("History of Changes");
+            Assert.StartsWith("History of Changes", ed.Box.Text);
+        }
+    }
+
+    [Fact]
+    public void KeyDescriberSaysCommandsInsteadOfRunning()
+    {
+        using (var ed = new EditorHarness())
+        {
+            ed.NewDocument("text");
+            Assert.Equal("Key Describer on", ed.Run("Key Describer"));
+            Assert.Equal("Word Wrap, Control+W, Misc menu", ed.Run("Word Wrap"));
+            ed.Run("Unwrap");
+            Assert.True(ed.Box.WordWrap);
+            Assert.Equal("Unwrap, Control+Shift+W, Misc menu", ed.Frame.LastDescription);
+            Assert.Equal("Control+Shift+W", ed.Frame.KeyString);
+            Assert.Equal("Key Describer off", ed.Run("Key Describer"));
+            ed.Run("Unwrap");
+            Assert.False(ed.Box.WordWrap);
+        }
+    }
+
+    [Fact]
+    public void HotkeySummaryAndAlternateMenuListEveryCommand()
+    {
+        using (var ed = new EditorHarness())
+        {
+            Assert.Equal("210 commands", ed.Run("Hotkey Summary"));
+            Assert.Contains("\nMisc, Word Wrap: Control+W\n", ed.Box.Text);
+            EditorMiscTests.Answer("Unwrap (Control+Shift+W)");
+            Assert.Equal("Unwrap", ed.Run("Alternate Menu"));
+            Assert.False(ed.Box.WordWrap);
+            EditorMiscTests.Answer(-1);
+            Assert.Equal("Cancelled", ed.Run("Alternate Menu"));
+        }
+    }
+
+    [Fact]
+    public void ContextAndSendToMenusActOnTheFile()
+    {
+        using (var ed = new EditorHarness())
+        {
+            Assert.Equal("No document", ed.Run("Context Menu"));
+            var file = Path.Combine(ed.Dir, "c.txt");
+            File.WriteAllText(file, "c");
+            ed.Frame.OpenFile(file);
+            EditorMiscTests.Answer("print");
+            Assert.Equal("print c.txt", ed.Run("Context Menu"));
+            Assert.Equal("shell print " + file, DesktopShell.Requests.Last());
+            Assert.Equal("No send-to targets", ed.Run("SendTo Menu"));
+            Directory.CreateDirectory(Path.Combine(ed.Dir, "SendTo", "Backup"));
+            EditorMiscTests.Answer("Backup");
+            Assert.Equal("Sent to Backup", ed.Run("SendTo Menu"));
+            Assert.True(File.Exists(Path.Combine(ed.Dir, "SendTo", "Backup", "c.txt")));
+        }
+    }
+
+    [Fact]
+    public void ElevateVersionDownloadsAndRunsTheInstaller()
+    {
+        using (var ed = new EditorHarness())
+        using (var server = new UpdateServer(ed.Dir, 8762))
+        {
+            File.WriteAllText(Path.Combine(ed.Dir, "Setup.exe"), "installer");
+            EdSharp.App.WriteOption("ElevateUrl", server.Url + "Setup.exe");
+            EditorMiscTests.Answer("N");
+            Assert.Equal("Cancelled", ed.Run("Elevate Version"));
+            EditorMiscTests.Answer("Y");
+            Assert.Equal("Running Setup.exe", ed.Run("Elevate Version"));
+            Assert.Equal("shell open " + Path.Combine(Path.GetTempPath(), "Setup.exe"), DesktopShell.Requests.Last());
+            Assert.Equal("installer", File.ReadAllText(Path.Combine(Path.GetTempPath(), "Setup.exe")));
+        }
+    }
+}
