@@ -12,7 +12,7 @@ public class EditorHelpTests
     {
         using (var ed = new EditorHarness())
         {
-            Assert.StartsWith("EdSharp version 1.0.0.0, ", ed.Run("About"));
+            Assert.StartsWith("EdSharp version 1.0.0.0, ", EditorMiscTests.Run(ed, "About", "OK"));
         }
     }
 
@@ -54,11 +54,9 @@ public class EditorHelpTests
         {
             Assert.Equal("210 commands", ed.Run("Hotkey Summary"));
             Assert.Contains("\nMisc, Word Wrap: Control+W\n", ed.Box.Text);
-            EditorMiscTests.Answer("Unwrap (Control+Shift+W)");
-            Assert.Equal("Unwrap", ed.Run("Alternate Menu"));
+            Assert.Equal("Unwrap", EditorMiscTests.Run(ed, "Alternate Menu", "Unwrap (Control+Shift+W)"));
             Assert.False(ed.Box.WordWrap);
-            EditorMiscTests.Answer(-1);
-            Assert.Equal("Cancelled", ed.Run("Alternate Menu"));
+            Assert.Equal("Cancelled", EditorMiscTests.Run(ed, "Alternate Menu", (object)null));
         }
     }
 
@@ -71,13 +69,11 @@ public class EditorHelpTests
             var file = Path.Combine(ed.Dir, "c.txt");
             File.WriteAllText(file, "c");
             ed.Frame.OpenFile(file);
-            EditorMiscTests.Answer("print");
-            Assert.Equal("print c.txt", ed.Run("Context Menu"));
+            Assert.Equal("print c.txt", EditorMiscTests.Run(ed, "Context Menu", "print"));
             Assert.Equal("shell print " + file, DesktopShell.Requests.Last());
             Assert.Equal("No send-to targets", ed.Run("SendTo Menu"));
             Directory.CreateDirectory(Path.Combine(ed.Dir, "SendTo", "Backup"));
-            EditorMiscTests.Answer("Backup");
-            Assert.Equal("Sent to Backup", ed.Run("SendTo Menu"));
+            Assert.Equal("Sent to Backup", EditorMiscTests.Run(ed, "SendTo Menu", "Backup"));
             Assert.True(File.Exists(Path.Combine(ed.Dir, "SendTo", "Backup", "c.txt")));
         }
     }
@@ -90,10 +86,8 @@ public class EditorHelpTests
         {
             File.WriteAllText(Path.Combine(ed.Dir, "Setup.exe"), "installer");
             EdSharp.App.WriteOption("ElevateUrl", server.Url + "Setup.exe");
-            EditorMiscTests.Answer("N");
-            Assert.Equal("Cancelled", ed.Run("Elevate Version"));
-            EditorMiscTests.Answer("Y");
-            Assert.Equal("Running Setup.exe", ed.Run("Elevate Version"));
+            Assert.Equal("Cancelled", EditorMiscTests.Run(ed, "Elevate Version", "N"));
+            Assert.Equal("Running Setup.exe", EditorMiscTests.Run(ed, "Elevate Version", "Y"));
             Assert.Equal("shell open " + Path.Combine(Path.GetTempPath(), "Setup.exe"), DesktopShell.Requests.Last());
             Assert.Equal("installer", File.ReadAllText(Path.Combine(Path.GetTempPath(), "Setup.exe")));
         }

@@ -7,11 +7,31 @@ using Xunit;
 
 public class EditorMiscTests
 {
-    // Answers the command's dialogs in order: text for an input box, an item (or index) for a pick,
-    // "Y"/"N" for a confirm; null cancels.
-    public static void Answer(params object[] answers)
+    // Runs a command whose dialogs get these answers in turn: a pick list its item (text, or index as
+    // shown), an input box its text, a confirm or message box its button ("Y", "N", "OK"); null
+    // presses Escape.
+    public static string Run(EditorHarness ed, string sCaption, params object[] answers)
     {
-        foreach (var answer in answers) Brinotia.Lbc.Answers.Enqueue(answer);
+        return Tests.DialogDriver.Run(() => ed.Run(sCaption), answers.Select(answer => (Action<Form>)(form =>
+        {
+            if (answer == null)
+            {
+                Tests.DialogDriver.Key(form, Keys.Escape);
+                return;
+            }
+            var controls = All(form).ToList();
+            var list = controls.OfType<ListBox>().FirstOrDefault();
+            var box = controls.OfType<TextBox>().FirstOrDefault(t => !t.ReadOnly);
+            if (list != null) list.SelectedIndex = answer is int ? (int)answer : list.FindStringExact((string)answer);
+            else if (box != null) box.Text = (string)answer;
+            var button = list != null || box != null ? "OK" : (string)answer == "Y" ? "Yes" : (string)answer == "N" ? "No" : (string)answer;
+            controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
+        })).ToArray());
+    }
+
+    static System.Collections.Generic.IEnumerable<Control> All(Control control)
+    {
+        return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
     }
 
     [Fact]
@@ -26,20 +46,16 @@ public class EditorMiscTests
             Assert.Equal("apple\nfig\npear\n", ed.Box.Text);
             ed.Run("Reverse Items");
             Assert.Equal("pear\nfig\napple\n", ed.Box.Text);
-            Answer("7");
             ed.Box.Select(0, 8);
-            ed.Run("Number Items");
+            Run(ed, "Number Items", "7");
             Assert.Equal("7. pear\n8. fig\napple\n", ed.Box.Text);
-            Answer("x");
-            Assert.Equal("Not a number", ed.Run("Number Items"));
+            Assert.Equal("Not a number", Run(ed, "Number Items", "x"));
             Assert.Equal("No other window", ed.Run("List Different Items"));
             var other = ed.NewDocument("apple\nkiwi");
-            Answer(0);
-            Assert.Equal("1 items", ed.Run("Query Common Items"));
+            Assert.Equal("1 items", Run(ed, "Query Common Items", 0));
             Assert.Equal("apple", ed.Box.Text);
             other.Activate();
-            Answer(0);
-            Assert.Equal("3 items", ed.Run("List Different Items"));
+            Assert.Equal("3 items", Run(ed, "List Different Items", 0));
             Assert.Equal("kiwi\n7. pear\n8. fig", ed.Box.Text);
         }
     }
@@ -65,15 +81,12 @@ public class EditorMiscTests
         {
             ed.NewDocument("for (;;) {}");
             Assert.Equal("No snippets", ed.Run("Invoke Snippet"));
-            Answer("loop");
-            Assert.Equal("Saved snippet loop", ed.Run("Save Snippet"));
+            Assert.Equal("Saved snippet loop", Run(ed, "Save Snippet", "loop"));
             Assert.True(File.Exists(Path.Combine(ed.Dir, "Snippets", "loop.txt")));
             ed.Box.Select(0, 0);
-            Answer("loop");
-            ed.Run("Invoke Snippet");
+            Run(ed, "Invoke Snippet", "loop");
             Assert.Equal("for (;;) {}for (;;) {}", ed.Box.Text);
-            Answer(0);
-            Assert.Equal("loop.txt", ed.Run("View Snippet"));
+            Assert.Equal("loop.txt", Run(ed, "View Snippet", 0));
             Assert.Equal("loop.txt", ed.Frame.ActiveDoc.Text);
         }
     }
@@ -89,14 +102,10 @@ public class EditorMiscTests
             Assert.Equal("one\none\ntwo", ed.Box.Text);
             ed.Run("Section Break");
             Assert.Equal("one\n\fone\ntwo", ed.Box.Text);
-            Answer("U+263A");
-            Assert.Equal("\u263A", ed.Run("Special Character"));
-            Answer("65");
-            ed.Run("Special Character");
-            Answer("zz");
-            Assert.Equal("Not a Unicode number", ed.Run("Special Character"));
-            Answer("1");
-            Assert.Equal(DateTime.Today.AddDays(1).ToLongDateString(), ed.Run("Calculate Date"));
+            Assert.Equal("\u263A", Run(ed, "Special Character", "U+263A"));
+            Run(ed, "Special Character", "65");
+            Assert.Equal("Not a Unicode number", Run(ed, "Special Character", "zz"));
+            Assert.Equal(DateTime.Today.AddDays(1).ToLongDateString(), Run(ed, "Calculate Date", "1"));
             Assert.Contains(DateTime.Today.AddDays(1).ToLongDateString(), ed.Box.Text);
             Assert.Equal(DateTime.Now.ToString().Substring(0, 8), ed.Run("Insert Time").Substring(0, 8));
             Assert.StartsWith("one\n\f\u263AA", ed.Box.Text);
@@ -125,13 +134,10 @@ public class EditorMiscTests
     {
         using (var ed = new EditorHarness())
         {
-            Answer("QuotePrefix", "| ");
-            Assert.Equal("QuotePrefix=| ", ed.Run("Configuration Options"));
+            Assert.Equal("QuotePrefix=| ", Run(ed, "Configuration Options", "QuotePrefix", "| "));
             Assert.Equal("| ", EdSharp.App.ReadOption("QuotePrefix", ""));
-            Answer("N");
-            Assert.Equal("Cancelled", ed.Run("Reset Configuration"));
-            Answer("Y");
-            Assert.Equal("Configuration reset", ed.Run("Reset Configuration"));
+            Assert.Equal("Cancelled", Run(ed, "Reset Configuration", "N"));
+            Assert.Equal("Configuration reset", Run(ed, "Reset Configuration", "Y"));
             Assert.Equal("> ", EdSharp.App.ReadOption("QuotePrefix", ""));
             ed.Run("Manual Options");
             Assert.Equal("EdSharp.ini", ed.Frame.ActiveDoc.Text);
@@ -149,11 +155,9 @@ public class EditorMiscTests
                 Assert.Equal("No folders", ed.Run("Go to Folder"));
                 var folder = Directory.CreateDirectory(Path.Combine(ed.Dir, "docs")).FullName;
                 EdSharp.App.WriteData("Recent1", Path.Combine(folder, "a.txt"));
-                Answer(0);
-                Assert.Equal("Folder " + folder, ed.Run("Go to Folder"));
+                Assert.Equal("Folder " + folder, Run(ed, "Go to Folder", 0));
                 Assert.Equal(folder, Directory.GetCurrentDirectory());
-                Answer("UserProfile");
-                ed.Run("Go to Special Folder");
+                Run(ed, "Go to Special Folder", "UserProfile");
                 Assert.Equal(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), Directory.GetCurrentDirectory());
             }
             finally
@@ -183,11 +187,9 @@ public class EditorMiscTests
         using (var ed = new EditorHarness())
         {
             Environment.SetEnvironmentVariable("EDSHARP_TEST", "old");
-            Answer("EDSHARP_TEST", "new");
-            Assert.Equal("EDSHARP_TEST=new", ed.Run("Environment Variables"));
+            Assert.Equal("EDSHARP_TEST=new", Run(ed, "Environment Variables", "EDSHARP_TEST", "new"));
             Assert.Equal("new", Environment.GetEnvironmentVariable("EDSHARP_TEST"));
-            Answer((object)null);
-            Assert.Equal("Cancelled", ed.Run("Environment Variables"));
+            Assert.Equal("Cancelled", Run(ed, "Environment Variables", (object)null));
         }
     }
 
@@ -197,13 +199,11 @@ public class EditorMiscTests
         using (var ed = new EditorHarness())
         {
             ed.NewDocument("a happy wrld");
-            Answer("world");
-            Assert.Equal("1 misspelled words", ed.Run("Spell Check"));
+            Assert.Equal("1 misspelled words", Run(ed, "Spell Check", "world"));
             Assert.Equal("a happy world", ed.Box.Text);
             Assert.Equal("No misspelled words", ed.Run("Spell Check"));
             ed.Box.Select(4, 0);
-            Answer("glad");
-            Assert.Equal("glad", ed.Run("Thesaurus"));
+            Assert.Equal("glad", Run(ed, "Thesaurus", "glad"));
             Assert.Equal("a glad world", ed.Box.Text);
             ed.Box.Select(ed.Box.TextLength, 0);
             ed.Box.SelectedText = " qzx";
@@ -230,14 +230,11 @@ public class EditorMiscTests
             Assert.Equal("shell open https://en.wiktionary.org/wiki/mail", DesktopShell.Requests.Last());
             ed.Box.Select(2, 0);
             Assert.Equal("No address at cursor", ed.Run("Run at Cursor"));
-            Answer("French");
-            Assert.Equal("Translated to French", ed.Run("Translate Language"));
+            Assert.Equal("Translated to French", Run(ed, "Translate Language", "French"));
             Assert.Equal("mail bob@example.org or see www.example.org/x.", ed.Box.Text);
             Assert.StartsWith("translate French", TranslationService.Requests.Last());
-            Answer(1);
-            Assert.Equal("Explorer " + ed.Dir, ed.Run("Explorer Folder"));
-            Answer(2);
-            ed.Run("Command Prompt");
+            Assert.Equal("Explorer " + ed.Dir, Run(ed, "Explorer Folder", 1));
+            Run(ed, "Command Prompt", 2);
             Assert.Equal("cmd open " + Directory.GetCurrentDirectory(), CommandPrompt.Requests.Last());
             File.WriteAllText(Path.Combine(ed.Dir, "a.txt"), "a");
             ed.Box.Text = Path.Combine(ed.Dir, "a.txt") + "\n";
@@ -286,14 +283,10 @@ public class EditorMiscTests
         using (var ed = new EditorHarness())
         {
             ed.NewDocument("a1 b22 c333");
-            Answer(@"\d+");
-            Assert.Equal("3 matches", ed.Run("Yield with Regular Expression"));
-            Answer("x");
-            Assert.Equal("No match", ed.Run("Yield with Regular Expression"));
-            Answer("");
-            Assert.Equal("Cancelled", ed.Run("Extract with Regular Expression"));
-            Answer(@"\d{2,}");
-            ed.Run("Extract with Regular Expression");
+            Assert.Equal("3 matches", Run(ed, "Yield with Regular Expression", @"\d+"));
+            Assert.Equal("No match", Run(ed, "Yield with Regular Expression", "x"));
+            Assert.Equal("Cancelled", Run(ed, "Extract with Regular Expression", ""));
+            Run(ed, "Extract with Regular Expression", @"\d{2,}");
             Assert.Equal("22\n333", ed.Box.Text);
         }
     }
@@ -307,8 +300,7 @@ public class EditorMiscTests
             File.WriteAllText(file, "red fox");
             File.WriteAllText(Path.Combine(ed.Dir, "rules.txt"), "red=blue\nfox=cat\\n\n");
             ed.NewDocument(file);
-            Answer(Path.Combine(ed.Dir, "rules.txt"));
-            Assert.Equal("Transformed 1 files", ed.Run("Transform Files"));
+            Assert.Equal("Transformed 1 files", Run(ed, "Transform Files", Path.Combine(ed.Dir, "rules.txt")));
             Assert.Equal("blue cat\n", File.ReadAllText(file));
         }
     }
@@ -322,8 +314,7 @@ public class EditorMiscTests
             File.WriteAllText(file, "class Hello\n{\n    static void Main() { }\n    int x = ;\n}\n");
             ed.Frame.OpenFile(file);
             Assert.Equal("No compile command for Default", ed.Run("Compile"));
-            Answer("CSharp");
-            Assert.Equal("Compiler CSharp", ed.Run("Pick Compiler"));
+            Assert.Equal("Compiler CSharp", Run(ed, "Pick Compiler", "CSharp"));
             Assert.Contains("error CS1525", ed.Run("Compile"));
             Assert.Equal(ed.Box.GetFirstCharIndexFromLine(3), ed.Box.SelectionStart);
             ed.Run("Review Output");
@@ -334,10 +325,8 @@ public class EditorMiscTests
             Assert.True(File.Exists(Path.Combine(ed.Dir, "Hello.exe")));
             Assert.Equal("Environment csharp", ed.Run("Go to Environment"));
             Assert.Equal("shell open csharp", DesktopShell.Requests.Last());
-            Answer("echo one; echo two >&2");
-            Assert.Equal("one\ntwo", ed.Run("Prompt Command"));
-            Answer("true");
-            Assert.Equal("No output", ed.Run("Prompt Command"));
+            Assert.Equal("one\ntwo", Run(ed, "Prompt Command", "echo one; echo two >&2"));
+            Assert.Equal("No output", Run(ed, "Prompt Command", "true"));
         }
     }
 
@@ -354,14 +343,11 @@ public class EditorMiscTests
                 File.WriteAllText(Path.Combine(ed.Dir, "site", "a.txt"), "aaa");
                 File.WriteAllText(Path.Combine(ed.Dir, "site", "b.txt"), "bbb");
                 Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(ed.Dir, "down")).FullName);
-                Answer(server.Url, "All links");
-                Assert.Equal("Downloaded 2 files", ed.Run("Web Download"));
+                Assert.Equal("Downloaded 2 files", Run(ed, "Web Download", server.Url, "All links"));
                 Assert.Equal("bbb", File.ReadAllText(Path.Combine(ed.Dir, "down", "b.txt")));
-                Answer(server.Url + "a.txt");
-                Assert.Equal("No links", ed.Run("Web Download"));
+                Assert.Equal("No links", Run(ed, "Web Download", server.Url + "a.txt"));
                 Brinotia.Ini.WriteValue(EdSharp.App.ConfigFile, "WebClientUtilities", "Get A", "curl -s " + server.Url + "a.txt");
-                Answer("Get A");
-                Assert.Equal("aaa", ed.Run("Web Client Utilities"));
+                Assert.Equal("aaa", Run(ed, "Web Client Utilities", "Get A"));
             }
             finally
             {
@@ -382,11 +368,9 @@ public class EditorMiscTests
             ed.Frame.OpenFile(file);
             Assert.Equal(file, ed.Run("Path to Clipboard"));
             Assert.Equal(file, Clipboard.GetText());
-            Answer(Path.Combine(ed.Dir, "*.txt"));
-            Assert.Equal("1 paths", ed.Run("Path List"));
+            Assert.Equal("1 paths", Run(ed, "Path List", Path.Combine(ed.Dir, "*.txt")));
             Assert.Equal(file, ed.Box.Text);
-            Answer(Path.Combine(ed.Dir, "*.none"));
-            Assert.Equal("No match", ed.Run("Path List"));
+            Assert.Equal("No match", Run(ed, "Path List", Path.Combine(ed.Dir, "*.none")));
         }
     }
 
@@ -398,11 +382,28 @@ public class EditorMiscTests
             var first = ed.NewDocument("one");
             ed.NewDocument("two");
             var family = System.Drawing.FontFamily.Families[0].Name;
-            Answer(family, "14", "Navy");
-            Assert.Equal(family + " 14 Navy", ed.Run("Set Default Font and Color"));
+            Assert.Equal(family + " 14 Navy", Run(ed, "Set Default Font and Color", family, "14", "Navy"));
             Assert.Equal(14, first.Box.Font.Size);
             Assert.Equal("Navy", first.Box.ForeColor.Name);
             Assert.Equal(family + ",14", EdSharp.App.ReadOption("DefaultFont", ""));
+        }
+    }
+
+    [Fact]
+    public void EvaluateExpressionAndReplaceTokensRunJScript()
+    {
+        using (var ed = new EditorHarness())
+        {
+            ed.NewDocument("var a = [1, 2]; a.length * 1.5\nlast");
+            ed.Box.Select(3, 0);
+            Assert.Equal("3", ed.Run("Evaluate Expression"));
+            Assert.Equal("var a = [1, 2]; a.length * 1.5\n3\nlast", ed.Box.Text);
+            ed.Box.Select(ed.Box.TextLength - 4, 4);
+            Assert.Equal("last is not defined", ed.Run("Evaluate Expression"));
+            Assert.Equal("No tokens", ed.Run("Replace Tokens"));
+            ed.Box.Text = "(c) %YEAR%, %YEAR%";
+            Assert.Equal("2 tokens replaced", ed.Run("Replace Tokens"));
+            Assert.Equal("(c) " + DateTime.Today.Year + ", " + DateTime.Today.Year, ed.Box.Text);
         }
     }
 }

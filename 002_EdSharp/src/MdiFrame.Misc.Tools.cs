@@ -261,7 +261,7 @@ public partial class MdiFrame : Form
     // Evaluates JScript code with the project's JScript runtime and gives the result as text.
     private static string Evaluate(string sCode)
     {
-        return Convert.ToString(Microsoft.JScript.Eval.JScriptEvaluate(sCode, Microsoft.JScript.Vsa.VsaEngine.CreateEngine()), CultureInfo.InvariantCulture);
+        return Microsoft.JScript.Convert.ToString(Microsoft.JScript.Eval.JScriptEvaluate(sCode, Microsoft.JScript.Vsa.VsaEngine.CreateEngine()));
     }
 
     private void GoToLine(int iLine)
