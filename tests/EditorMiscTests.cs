@@ -12,11 +12,11 @@ public class EditorMiscTests
     // presses Escape.
     public static string Run(EditorHarness ed, string sCaption, params object[] answers)
     {
-        return Tests.DialogDriver.Run(() => ed.Run(sCaption), answers.Select(answer => (Action<Form>)(form =>
+        return DialogDriver.Run(() => ed.Run(sCaption), answers.Select(answer => (Action<Form>)(form =>
         {
             if (answer == null)
             {
-                Tests.DialogDriver.Key(form, Keys.Escape);
+                DialogDriver.Key(form, Keys.Escape);
                 return;
             }
             var controls = All(form).ToList();
