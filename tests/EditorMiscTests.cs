@@ -398,6 +398,9 @@ public class EditorMiscTests
             ed.Box.Select(3, 0);
             Assert.Equal("3", ed.Run("Evaluate Expression"));
             Assert.Equal("var a = [1, 2]; a.length * 1.5\n3\nlast", ed.Box.Text);
+            ed.Box.Select(27, 5);
+            Assert.Equal("3", ed.Run("Evaluate Expression"));
+            Assert.Equal("var a = [1, 2]; a.length * 1.5\n3\n3\nlast", ed.Box.Text);
             ed.Box.Select(ed.Box.TextLength - 4, 4);
             Assert.Equal("last is not defined", ed.Run("Evaluate Expression"));
             Assert.Equal("No tokens", ed.Run("Replace Tokens"));

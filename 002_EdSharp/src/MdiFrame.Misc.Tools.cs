@@ -81,7 +81,8 @@ public partial class MdiFrame : Form
         commands[this.menuMiscEvaluateExpression] = () =>
         {
             var box = ActiveBox;
-            int start, end = box.SelectionStart + box.SelectionLength;
+            // SelectedText's length: Mono's SelectionLength counts a line break as two characters.
+            int start, end = box.SelectionStart + box.SelectedText.Length;
             if (box.SelectionLength == 0) LineBounds(box.SelectionStart, out start, out end);
             else start = box.SelectionStart;
             var result = Evaluate(box.Text.Substring(start, end - start));
