@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Brinotia;
 
@@ -52,6 +54,28 @@ public static class App
     public static bool WriteData(string sName, string sValue)
     {
         return Ini.WriteValue(ConfigFile, "Data", sName, sValue);
+    }
+
+    // A list kept in section Data as sName1, sName2, ... (one key each, since a value holds 260 characters):
+    // "Recent" (recent files, newest first) and "Favorite" (favorite files).
+    public static string[] ReadList(string sName)
+    {
+        var list = new List<string>();
+        for (var s = ReadData(sName + 1, ""); s.Length > 0; s = ReadData(sName + (list.Count + 1), "")) list.Add(s);
+        return list.ToArray();
+    }
+
+    public static void WriteList(string sName, IEnumerable<string> items)
+    {
+        int i = 0;
+        foreach (var s in items.ToArray()) WriteData(sName + ++i, s);
+        while (ReadData(sName + ++i, "").Length > 0) Ini.DeleteKey(ConfigFile, "Data", sName + i);
+    }
+
+    // Puts sPath first in the list (once), keeping at most iMax entries.
+    public static void AddToList(string sName, string sPath, int iMax)
+    {
+        WriteList(sName, new[] { sPath }.Concat(ReadList(sName).Where(s => !Util.Equiv(s, sPath))).Take(iMax));
     }
 
     [STAThread]

@@ -190,6 +190,7 @@ public partial class MdiFrame : Form
         var doc = FindDocument(sPath);
         if (doc == null) doc = NewDocument(File.ReadAllText(sPath), sPath);
         else doc.Activate();
+        App.AddToList("Recent", sPath, 20);
         return doc;
     }
 

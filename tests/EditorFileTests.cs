@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using EdSharp;
+using Xunit;
+
+public class EditorFileTests
+{
+    // Starts a frame as App.Main does over a data folder holding EdSharp.ini (sIni) and sFile (sText).
+    // The window state the frame asked for when shown: Xvfb runs no window manager to act on it, and
+    // WindowState reads back what the X server holds.
+    static object shownState;
+
+    static void WithFrame(string sIni, string sFile, string sText, Action<MdiFrame> check)
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "edsharp-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "EdSharp.ini"), sIni);
+        File.WriteAllText(Path.Combine(dir, sFile), sText);
+        App.DataDir = dir;
+        using (var frame = App.Frame = new MdiFrame())
+        {
+            frame.Shown += (o, e) => shownState = typeof(Form).GetField("window_state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(frame);
+            frame.Show();
+            Application.DoEvents();
+            check(frame);
+        }
+        Directory.Delete(dir, true);
+    }
+
+    static T Field<T>(object o, string sName)
+    {
+        return (T)typeof(MdiFrame).GetField(sName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    }
+
+    [Fact]
+    public void FrameHasEightMenusWithKeysAndTheWindowMenuListsWindows()
+    {
+        using (var ed = new EditorHarness())
+        {
+            var menus = Field<MenuStrip>(ed.Frame, "menuMain").Items.Cast<ToolStripMenuItem>().ToArray();
+            Assert.Equal("File Edit Delete Navigate Query Misc Window Help", string.Join(" ", menus.Select(m => m.Text.Replace("&", ""))));
+            Assert.Equal(210, ed.Frame.MenuItems.Count());
+            Assert.All(ed.Frame.MenuItems, item => Assert.True(item.ShowShortcutKeys && item.ShortcutKeyDisplayString.Length > 0));
+            ed.NewDocument("a").Text = "First";
+            ed.NewDocument("b");
+            menus[6].ShowDropDown();
+            Application.DoEvents();
+            var titles = menus[6].DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
+            Assert.Contains(titles, t => t.EndsWith("First"));
+            Assert.Contains(titles, t => t.EndsWith("Untitled"));
+            menus[6].HideDropDown();
+        }
+    }
+
+    [Fact]
+    public void StatusBarShowsEachMessageAndSilentCommandsAreNotSaid()
+    {
+        using (var ed = new EditorHarness())
+        {
+            ed.Frame.AddMessage("one");
+            Assert.Equal("one", ed.Frame.StatusText);
+            ed.Frame.AddMessage("two");
+            Assert.Equal("two", ed.Frame.StatusText);
+            Assert.Equal("No document", ed.Run("Save"));
+            ed.NewDocument("x");
+            Assert.Equal("No file", ed.Run("Properties"));
+            Assert.Equal("No file", ed.Run("Rename"));
+            Assert.Equal(new[] { "one", "two", "No document", "No file" }, ed.Frame.SpokenMessages.Skip(1));
+        }
+    }
+
+    [Theory]
+    [InlineData(" yes ", true)]
+    [InlineData("y", true)]
+    [InlineData("true", false)]
+    public void MaximizeWindowOptionAndSectionBreakAndTitleAtStart(string sMax, bool bMax)
+    {
+        WithFrame("[Options]\r\nMaximizeWindow=" + sMax + "\r\nSectionBreak=\\n--\\t\r\n", "x.txt", "", frame =>
+        {
+            Assert.Equal(bMax ? FormWindowState.Maximized : FormWindowState.Normal, shownState);
+            if (!bMax) Assert.Equal(new System.Drawing.Size(600, 600), frame.Size);
+            Assert.Equal("\n--\t", frame.SectionBreak);
+            Assert.Equal("EdSharp", frame.SpokenMessages[0]);
+        });
+    }
+
+    [Fact]
+    public void CompilerDirectoryBecomesCurrentFolder()
+    {
+        var sOld = Directory.GetCurrentDirectory();
+        var sFolder = Path.Combine(Path.GetTempPath(), "edsharp-work-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(sFolder);
+        try
+        {
+            WithFrame("[Data]\r\nCompiler=Mono\r\n", "Mono.ini", "[Data]\r\nDirectory=" + sFolder + "\r\n", frame =>
+            {
+                Assert.Equal(sFolder, Directory.GetCurrentDirectory());
+                Assert.Equal("Folder " + Path.GetFileName(sFolder), frame.SpokenMessages[0]);
+            });
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(sOld);
+        }
+    }
+}
