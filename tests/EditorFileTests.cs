@@ -106,4 +106,27 @@ public class EditorFileTests
             Directory.SetCurrentDirectory(sOld);
         }
     }
+
+    [Fact]
+    public void EachShortcutKeyRunsItsItemFromTheDocument()
+    {
+        using (var ed = new EditorHarness())
+        {
+            ed.NewDocument("text");
+            ToolStripMenuItem clicked = null;
+            foreach (var item in ed.Frame.MenuItems) item.Click += (o, e) => clicked = (ToolStripMenuItem)o;
+            // A command "still running" makes menuItem_Click return at once, so only the clicks are seen.
+            typeof(MdiFrame).GetField("bCommandComplete", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ed.Frame, false);
+            var process = typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (var item in ed.Frame.MenuItems)
+            {
+                var keys = MdiFrame.ParseKeys(item.ShortcutKeyDisplayString);
+                var args = new object[] { Message.Create(ed.Box.Handle, 0x100, (IntPtr)(keys & Keys.KeyCode), IntPtr.Zero), keys };
+                clicked = null;
+                Assert.True((bool)process.Invoke(ed.Box, args), item.Text);
+                Assert.Same(item, clicked);
+            }
+            Assert.Equal("text", ed.Box.Text);
+        }
+    }
 }
