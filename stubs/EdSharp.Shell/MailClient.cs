@@ -1,7 +1,6 @@
-// Stand-in for the desktop's mail client (a message handed to it to send): each message is recorded
-// in Messages and appended to Mail.log in the editor's data folder, where a run can be checked.
+// Stand-in for the desktop's mail client (a message handed to it to send): this machine has none,
+// so each message is recorded (Messages, and a line in StandIns.log in the editor's data folder).
 using System.Collections.Generic;
-using System.IO;
 
 namespace EdSharp.Shell
 {
@@ -12,9 +11,7 @@ public static class MailClient
     // Sends a message to sTo; sAttachment is a file path or "".
     public static void Send(string sTo, string sSubject, string sBody, string sAttachment)
     {
-        var sLine = "To: " + sTo + "\r\nSubject: " + sSubject + "\r\nAttachment: " + sAttachment + "\r\n\r\n" + sBody;
-        Messages.Add(sLine);
-        File.AppendAllText(Path.Combine(App.DataDir, "Mail.log"), sLine + "\r\n.\r\n");
+        DesktopShell.Record(Messages, "mail to " + sTo + " subject " + sSubject + (sAttachment.Length > 0 ? " attachment " + sAttachment : "") + " body " + sBody.Replace("\r", "").Replace("\n", "\\n"));
     }
 }
 }

@@ -1,7 +1,6 @@
-// Stand-in for the default printer: each print job (its title and text) is recorded in Jobs and
-// appended to Printer.log in the editor's data folder, where a run can be checked.
+// Stand-in for the default printer: this machine has none, so each job is recorded (Jobs, and a
+// line in StandIns.log in the editor's data folder).
 using System.Collections.Generic;
-using System.IO;
 
 namespace EdSharp.Shell
 {
@@ -11,8 +10,7 @@ public static class Printer
 
     public static void Print(string sTitle, string sText)
     {
-        Jobs.Add(sTitle);
-        File.AppendAllText(Path.Combine(App.DataDir, "Printer.log"), "Job: " + sTitle + "\r\n" + sText + "\r\n\f\r\n");
+        DesktopShell.Record(Jobs, "print " + sTitle + " " + sText.Length + " characters");
     }
 }
 }
