@@ -4,6 +4,8 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using EdSharp;
+using EdSharp.Shell;
+using Tests;
 using Xunit;
 
 public class EditorFileTests
@@ -127,6 +129,57 @@ public class EditorFileTests
                 Assert.Same(item, clicked);
             }
             Assert.Equal("text", ed.Box.Text);
+        }
+    }
+
+    static Control[] All(Control c)
+    {
+        return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x))).ToArray();
+    }
+
+    // Dialog steps: type into the input box and press OK; pick the item shown as sItem; press a button.
+    static Action<Form> Type(string s)
+    {
+        return f => { All(f).OfType<TextBox>().First().Text = s; Press("OK")(f); };
+    }
+
+    static Action<Form> Pick(string sItem)
+    {
+        return f => { var lst = All(f).OfType<ListBox>().First(); lst.SelectedIndex = lst.FindStringExact(sItem); Press("OK")(f); };
+    }
+
+    static Action<Form> Press(string sButton)
+    {
+        return f => All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == sButton).PerformClick();
+    }
+
+    // Runs a command whose dialogs the steps answer; returns the status bar text.
+    static string Run(EditorHarness ed, string sCaption, params Action<Form>[] steps)
+    {
+        return DialogDriver.Run(() => ed.Run(sCaption), steps);
+    }
+
+    [Fact]
+    public void TypedDocumentSavedClosedAndReopenedFromRecentFiles()
+    {
+        using (var ed = new EditorHarness())
+        {
+            var sFile = Path.Combine(ed.Dir, "note.txt");
+            Assert.Equal("New document", ed.Run("New"));
+            ed.Box.SelectedText = "line one\nline two";
+            Assert.Equal("Saved note.txt", Run(ed, "Save", Type(sFile)));
+            Assert.Equal("line one\r\nline two", File.ReadAllText(sFile));
+            ed.Box.SelectedText = "!";
+            Assert.Equal("Closed note.txt", Run(ed, "Close Window", Press("No")));
+            Assert.Null(ed.Frame.ActiveDoc);
+            Assert.Equal("note.txt", Run(ed, "Recent Files", Pick(sFile)));
+            Assert.Equal("line one\nline two", ed.Box.Text);
+            Assert.Equal("note.txt", Run(ed, "Open", Type(sFile)));
+            Assert.Single(ed.Frame.MdiChildren);
+            Assert.Equal("Cancelled", Run(ed, "Open", Press("Cancel")));
+            Assert.Equal("Not found: " + sFile + "x", Run(ed, "Open", Type(sFile + "x")));
+            File.Delete(sFile);
+            Assert.Equal("No files", ed.Run("Recent Files"));
         }
     }
 }

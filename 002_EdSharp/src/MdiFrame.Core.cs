@@ -244,7 +244,8 @@ public class DocumentWindow : Form
         Box.AcceptsTab = true;
         Box.DetectUrls = false;
         Box.HideSelection = false;
-        Box.Text = sText;
+        // Lines end in "\n" in the box (Mono's keeps a "\r\n" it is given); Save writes "\r\n".
+        Box.Text = sText.Replace("\r\n", "\n");
         Box.Modified = false;
         Controls.Add(Box);
         SetPath(sPath);

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Brinotia;
 using EdSharp.Shell;
@@ -24,7 +23,7 @@ public partial class MdiFrame : Form
         commands[this.menuFileOpenOtherFormat] = () =>
         {
             var sPath = ExistingPath(PromptPath("Open Other Format", ""));
-            if (sPath != null) Say(NewDocument(PlainText(File.ReadAllText(sPath)), "").Text + " from " + Path.GetFileName(sPath));
+            if (sPath != null) Say(NewDocument(PlainText(sPath), "").Text + " from " + Path.GetFileName(sPath));
         };
         commands[this.menuFileOpenAgain] = () =>
         {
@@ -33,7 +32,7 @@ public partial class MdiFrame : Form
             if (Lbc.DialogConfirm("Open Again", "Reload " + doc.Text + " from disk?", "Y") != "Y") Say("Cancelled");
             else
             {
-                doc.Box.Text = File.ReadAllText(doc.FilePath);
+                doc.Box.Text = File.ReadAllText(doc.FilePath).Replace("\r\n", "\n");
                 doc.Modified = false;
                 Say("Reloaded " + doc.Text);
             }
@@ -185,22 +184,6 @@ public partial class MdiFrame : Form
     {
         if (ActiveDoc.FilePath.Length == 0) Say("No file");
         return ActiveDoc.FilePath.Length == 0 ? null : ActiveDoc;
-    }
-
-    // The plain text of rich text (starting "{\rtf") or of HTML.
-    public static string PlainText(string sText)
-    {
-        if (sText.StartsWith(@"{\rtf"))
-        {
-            using (var box = new RichTextBox())
-            {
-                box.Rtf = sText;
-                return box.Text;
-            }
-        }
-        sText = Regex.Replace(sText, @"<(script|style)\b.*?</\1\s*>|<!--.*?-->", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
-        sText = Regex.Replace(sText, @"\s*<(br|p|div|h\d|li|tr)\b[^>]*>\s*", "\n", RegexOptions.IgnoreCase);
-        return WebUtility.HtmlDecode(Regex.Replace(sText, "<[^>]*>", "")).Trim();
     }
 
     private void FindFile()
