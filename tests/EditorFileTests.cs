@@ -182,4 +182,136 @@ public class EditorFileTests
             Assert.Equal("No files", ed.Run("Recent Files"));
         }
     }
+
+    [Fact]
+    public void NewFromClipboardOpenOtherFormatAndOpenAgain()
+    {
+        using (var ed = new EditorHarness())
+        {
+            Clipboard.SetText("clip");
+            Assert.Equal("New from clipboard Untitled", ed.Run("New from Clipboard"));
+            Assert.Equal("clip", ed.Box.Text);
+            var sPage = Path.Combine(ed.Dir, "page.htm");
+            File.WriteAllText(sPage, "<html><style>p {}</style><h1>Title</h1><p>A &amp; B</p></html>");
+            Assert.Equal("Untitled from page.htm", Run(ed, "Open Other Format", Type(sPage)));
+            Assert.Equal("Title\nA & B", ed.Box.Text);
+            Assert.Equal("No file", ed.Run("Open Again"));
+            var sFile = Path.Combine(ed.Dir, "a.txt");
+            File.WriteAllText(sFile, "disk");
+            Run(ed, "Open", Type(sFile));
+            ed.Box.Text = "changed";
+            Assert.Equal("Cancelled", Run(ed, "Open Again", Press("No")));
+            Assert.Equal("Reloaded a.txt", Run(ed, "Open Again", Press("Yes")));
+            Assert.Equal("disk", ed.Box.Text);
+            Assert.False(ed.Frame.ActiveDoc.Modified);
+        }
+    }
+
+    [Fact]
+    public void FavoritesAreSetListedAndCleared()
+    {
+        using (var ed = new EditorHarness())
+        {
+            var sFile = Path.Combine(ed.Dir, "fav.txt");
+            File.WriteAllText(sFile, "f");
+            Assert.Equal("No files", ed.Run("List Favorites"));
+            Run(ed, "Open", Type(sFile));
+            Assert.Equal("Favorite fav.txt", ed.Run("Set Favorite"));
+            ed.Run("Close Window");
+            Assert.Equal("fav.txt", Run(ed, "List Favorites", Pick(sFile)));
+            Assert.Equal("Cleared favorite fav.txt", ed.Run("Clear Favorite"));
+            Assert.Equal("Not a favorite: fav.txt", ed.Run("Clear Favorite"));
+            Assert.Empty(App.ReadList("Favorite"));
+        }
+    }
+
+    [Fact]
+    public void FileFindOpensAPickedFileHoldingTheText()
+    {
+        using (var ed = new EditorHarness())
+        {
+            File.WriteAllText(Path.Combine(ed.Dir, "one.txt"), "no");
+            File.WriteAllText(Path.Combine(ed.Dir, "two.txt"), "a Needle here");
+            File.WriteAllText(Path.Combine(ed.Dir, "three.log"), "needle");
+            var sPattern = Path.Combine(ed.Dir, "*.txt");
+            Assert.Equal("two.txt", Run(ed, "File Find", Type(sPattern), Type("needle"), Pick("two.txt")));
+            Assert.Equal("Not found: hay", Run(ed, "File Find", Type(sPattern), Type("hay")));
+            Assert.Equal("Cancelled", Run(ed, "File Find", Press("Cancel")));
+        }
+    }
+
+    [Fact]
+    public void SaveAsCopyExportRenameAndProperties()
+    {
+        using (var ed = new EditorHarness())
+        {
+            string a = Path.Combine(ed.Dir, "a.txt"), b = Path.Combine(ed.Dir, "b.txt"), c = Path.Combine(ed.Dir, "c.txt");
+            ed.NewDocument("one\ntwo");
+            Assert.Equal("Saved a.txt", Run(ed, "Save As", Type(a)));
+            Assert.Equal("Saved copy b.txt", Run(ed, "Save Copy", Type(b)));
+            Assert.Equal("a.txt", ed.Frame.ActiveDoc.Text);
+            Assert.Equal("one\r\ntwo", File.ReadAllText(b));
+            Assert.Equal("Exported a.htm", Run(ed, "Export Format", Pick("HTML"), Type(Path.Combine(ed.Dir, "a.htm"))));
+            Assert.Contains("<pre>one\r\ntwo</pre>", File.ReadAllText(Path.Combine(ed.Dir, "a.htm")));
+            Assert.Equal("Exported a.rtf", Run(ed, "Export Format", Pick("Rich Text"), Type(Path.Combine(ed.Dir, "a.rtf"))));
+            Assert.StartsWith("{\\rtf", File.ReadAllText(Path.Combine(ed.Dir, "a.rtf")));
+            Assert.Equal("Renamed c.txt", Run(ed, "Rename", Type(c)));
+            Assert.False(File.Exists(a));
+            Assert.Equal(c, ed.Frame.ActiveDoc.FilePath);
+            // A failing command's exception is said, though Rename is silent.
+            Assert.Equal(ed.Frame.SpokenMessages.Last(), Run(ed, "Rename", Type(b)));
+            Assert.True(File.Exists(c));
+            Assert.StartsWith("8 bytes, created ", ed.Run("Properties"));
+        }
+    }
+
+    [Fact]
+    public void MailPrintAndRunGoToTheirStandIns()
+    {
+        using (var ed = new EditorHarness())
+        {
+            ed.NewDocument("body\ntext");
+            Assert.Equal("Mailed Untitled to jan@example.org", Run(ed, "Mail Body", Type(" jan@example.org ")));
+            Assert.EndsWith("mail to jan@example.org subject Untitled body body\\ntext", MailClient.Messages.Last());
+            Assert.Equal("No file", ed.Run("Mail Attachment"));
+            Assert.Equal("Printed Untitled", ed.Run("Print"));
+            Assert.Equal("print Untitled 9 characters", Printer.Jobs.Last());
+            var sFile = Path.Combine(ed.Dir, "m.txt");
+            Run(ed, "Save", Type(sFile));
+            Run(ed, "Mail Attachment", Type("ann@example.org"));
+            Assert.Equal("mail to ann@example.org subject m.txt attachment " + sFile + " body ", MailClient.Messages.Last());
+            Assert.Equal("Run m.txt", ed.Run("Run"));
+            Assert.Equal("shell open " + sFile, DesktopShell.Requests.Last());
+            Assert.Contains("shell open " + sFile, File.ReadAllText(Path.Combine(ed.Dir, "StandIns.log")));
+        }
+    }
+
+    [Fact]
+    public void CurrentWindowsAndClosingOfferToSave()
+    {
+        using (var ed = new EditorHarness())
+        {
+            var first = ed.NewDocument("1");
+            first.Text = "First";
+            var second = ed.NewDocument("2");
+            ed.NewDocument("3").Modified = true;
+            Assert.Equal("First", Run(ed, "Current Windows", Pick("First")));
+            Assert.Same(first, ed.Frame.ActiveDoc);
+            first.Modified = true;
+            Assert.Equal("Cancelled", Run(ed, "Close Window", Press("Cancel")));
+            Assert.Equal(3, ed.Frame.MdiChildren.Length);
+            var sFile = Path.Combine(ed.Dir, "first.txt");
+            Assert.Equal("Closed First", Run(ed, "Close Window", Press("Yes"), Type(sFile)));
+            Assert.Equal("1", File.ReadAllText(sFile));
+            second.Activate();
+            Assert.Equal("Closed 1 other windows", Run(ed, "Close All but Current Window", Press("No")));
+            Assert.Equal(new Form[] { second }, ed.Frame.MdiChildren);
+            second.Modified = true;
+            Assert.Equal("Cancelled", Run(ed, "Exit EdSharp", Press("Cancel")));
+            Assert.True(ed.Frame.Visible);
+            DialogDriver.Run(() => { ed.Item("Exit EdSharp").PerformClick(); return 0; }, Press("No"));
+            Assert.Equal("Exit", ed.Frame.SpokenMessages.Last());
+            Assert.True(ed.Frame.IsDisposed);
+        }
+    }
 }
