@@ -259,7 +259,8 @@ public class EditorFileTests
             Assert.False(File.Exists(a));
             Assert.Equal(c, ed.Frame.ActiveDoc.FilePath);
             // A failing command's exception is said, though Rename is silent.
-            Assert.Equal(ed.Frame.SpokenMessages.Last(), Run(ed, "Rename", Type(b)));
+            var sError = Run(ed, "Rename", Type(b));
+            Assert.Equal(sError, ed.Frame.SpokenMessages.Last());
             Assert.True(File.Exists(c));
             Assert.StartsWith("8 bytes, created ", ed.Run("Properties"));
         }
