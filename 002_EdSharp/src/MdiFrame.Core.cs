@@ -218,11 +218,9 @@ public partial class MdiFrame : Form
     public string SelectCurrentLines()
     {
         var box = ActiveBox;
-        int first = box.GetLineFromCharIndex(box.SelectionStart);
-        int end = box.SelectionStart + Math.Max(box.SelectionLength - 1, 0);
-        int last = box.GetLineFromCharIndex(end);
-        int start = box.GetFirstCharIndexFromLine(first);
-        int stop = last + 1 < box.Lines.Length ? box.GetFirstCharIndexFromLine(last + 1) - 1 : box.TextLength;
+        // Hard lines: GetLineFromCharIndex counts a wrapped line's pieces as lines.
+        int start = HardLineStart(box.Text, box.SelectionStart);
+        int stop = HardLineEnd(box.Text, box.SelectionStart + Math.Max(box.SelectionLength - 1, 0));
         box.Select(start, stop - start);
         return box.SelectedText;
     }
