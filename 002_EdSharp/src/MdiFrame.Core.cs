@@ -218,9 +218,10 @@ public partial class MdiFrame : Form
     public string SelectCurrentLines()
     {
         var box = ActiveBox;
-        // Hard lines: GetLineFromCharIndex counts a wrapped line's pieces as lines.
+        // Hard lines: GetLineFromCharIndex counts a wrapped line's pieces as lines; and Mono's
+        // SelectionLength counts each line break as two characters, SelectedText does not.
         int start = HardLineStart(box.Text, box.SelectionStart);
-        int stop = HardLineEnd(box.Text, box.SelectionStart + Math.Max(box.SelectionLength - 1, 0));
+        int stop = HardLineEnd(box.Text, box.SelectionStart + Math.Max(box.SelectedText.Length - 1, 0));
         box.Select(start, stop - start);
         return box.SelectedText;
     }

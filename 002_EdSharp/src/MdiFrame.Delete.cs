@@ -72,6 +72,8 @@ public partial class MdiFrame : Form
         if (end <= start) { Say("Nothing to delete"); return false; }
         ActiveBox.Select(start, end - start);
         ActiveBox.SelectedText = "";
+        // Mono keeps a stale selection after deleting whole lines until the cursor is set again.
+        ActiveBox.Select(start, 0);
         return true;
     }
 

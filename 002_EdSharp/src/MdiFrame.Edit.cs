@@ -14,6 +14,7 @@ public partial class MdiFrame : Form
 {
     // Start Selection's mark and the last completed range, per text box; Indent Mode's state.
     private readonly Dictionary<RichTextBox, int> selectionMarks = new Dictionary<RichTextBox, int>();
+    // (Mono's SelectionLength counts a line break as two characters: lengths come from SelectedText.)
     private readonly Dictionary<RichTextBox, Point> completedRanges = new Dictionary<RichTextBox, Point>();
     private bool indentMode;
 
@@ -59,15 +60,15 @@ public partial class MdiFrame : Form
             if (!selectionMarks.TryGetValue(box, out mark)) { Say("No start of selection"); return; }
             int pos = box.SelectionStart, start = Math.Min(mark, pos);
             box.Select(start, Math.Abs(pos - mark));
-            completedRanges[box] = new Point(start, box.SelectionLength);
-            Say("Complete selection, " + box.SelectionLength + " characters");
+            completedRanges[box] = new Point(start, Math.Abs(pos - mark));
+            Say("Complete selection, " + Math.Abs(pos - mark) + " characters");
         };
         commands[this.menuEditReselect] = () =>
         {
             Point range;
             if (!completedRanges.TryGetValue(ActiveBox, out range)) { Say("No selection to reselect"); return; }
             ActiveBox.Select(range.X, range.Y);
-            Say("Reselect, " + ActiveBox.SelectionLength + " characters");
+            Say("Reselect, " + range.Y + " characters");
         };
         commands[this.menuEditCopyAll] = () =>
         {
@@ -78,7 +79,7 @@ public partial class MdiFrame : Form
         commands[this.menuEditSelectChunk] = () =>
         {
             var box = ActiveBox;
-            var chunk = box.SelectionLength > 0 ? new Regex(@"\S+").Match(box.Text, box.SelectionStart + box.SelectionLength) : ChunkAt(box.Text, box.SelectionStart);
+            var chunk = box.SelectionLength > 0 ? new Regex(@"\S+").Match(box.Text, box.SelectionStart + box.SelectedText.Length) : ChunkAt(box.Text, box.SelectionStart);
             if (!chunk.Success) { Say("No chunk"); return; }
             box.Select(chunk.Index, chunk.Length);
             Say(chunk.Value);
@@ -235,7 +236,7 @@ public partial class MdiFrame : Form
         var sText = box.SelectedText;
         if (sText.Length == 0) { Say("Nothing to copy"); return; }
         Clipboard.SetText(bAppend ? Clipboard.GetText() + sText : sText);
-        if (bCut) box.SelectedText = "";
+        if (bCut) DeleteRange(box.SelectionStart, box.SelectionStart + sText.Length);
         else if (bLine) box.Select(pos, 0);
         Say((bCut ? "Cut" : "Copy") + (bAppend ? " append" : "") + (bLine ? " line" : ""));
     }
@@ -244,7 +245,7 @@ public partial class MdiFrame : Form
     private void ChangeCase(Func<string, string> change, string sName)
     {
         var box = ActiveBox;
-        int start = box.SelectionStart, length = box.SelectionLength;
+        int start = box.SelectionStart, length = box.SelectedText.Length;
         if (length == 0 && start >= box.TextLength) { Say("No character"); return; }
         box.Select(start, Math.Max(length, 1));
         box.SelectedText = change(box.SelectedText);
