@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using EdSharp;
 using EdSharp.Shell;
-using Tests;
 using Xunit;
 
 public class EditorFileTests

@@ -55,8 +55,7 @@ public partial class MdiFrame : Form
         };
         commands[this.menuMiscGoToFolder] = () =>
         {
-            var folders = new[] { "Recent", "Favorite" }.SelectMany(k => Enumerable.Range(1, 999).Select(i => App.ReadData(k + i, "")).TakeWhile(s => s.Length > 0))
-                .Select(Path.GetDirectoryName).Where(Directory.Exists).Distinct().ToList();
+            var folders = App.ReadList("Recent").Concat(App.ReadList("Favorite")).Select(Path.GetDirectoryName).Where(Directory.Exists).Distinct().ToList();
             GoToFolder(folders[Pick("Folder", folders, true, "No folders")]);
         };
         commands[this.menuMiscGoToSpecialFolder] = () =>
