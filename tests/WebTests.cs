@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using Brinotia;
-using WatiN.Core;
 using Xunit;
 
-// JaxWebBrowser against pages served on 127.0.0.1 by a small server each test starts on a free port.
+// JaxWebBrowser from a code file run by Interactive JScript (bash run.sh jscript file), against pages
+// served on 127.0.0.1 by a small server each test starts on a free port.
 public class WebTests : IDisposable
 {
     const string Page = "<html><body><form action='send' method='post'><input name='user' id='uid'><textarea name='note'>a &amp; b</textarea>"
@@ -17,12 +17,10 @@ public class WebTests : IDisposable
         + "<input type='checkbox' name='news' value='y'><input type='submit' name='go' id='goid' value='Send'></form>"
         + "<form action='/search'><input name='q' value='start'><button name='find' id='fid' value='f'>Find</button></form>"
         + "<a href='file.bin'>Get</a><a href='/other'>Other</a></body></html>";
+    static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../.."));
     readonly HttpListener server = new HttpListener();
     readonly List<string> received = new List<string>();
-    readonly StringWriter output = new StringWriter();
-    readonly TextWriter console = Console.Out;
     readonly string url, dir = Path.Combine(Path.GetTempPath(), "web-" + Guid.NewGuid().ToString("N"));
-    readonly JaxWebBrowser web;
 
     public WebTests()
     {
@@ -33,9 +31,7 @@ public class WebTests : IDisposable
         server.Prefixes.Add(url);
         server.Start();
         new Thread(Serve) { IsBackground = true }.Start();
-        Console.SetOut(output);
-        web = new JaxWebBrowser();
-        web.GoTo(url);
+        Directory.CreateDirectory(dir);
     }
 
     void Serve()
@@ -58,127 +54,108 @@ public class WebTests : IDisposable
         catch (Exception) { }
     }
 
-    string Last { get { lock (received) return received[received.Count - 1]; } }
-    string Output { get { return output.ToString().Replace("\r", ""); } }
-
     public void Dispose()
     {
-        Console.SetOut(console);
         server.Close();
-        if (Directory.Exists(dir)) Directory.Delete(dir, true);
+        Directory.Delete(dir, true);
     }
 
-    [Fact]
-    public void InitPrintsMarkersAndReplacesSettings()
+    // Runs the lines as a code file after `web` has opened the page; gives what the program printed.
+    string Run(string lines)
     {
-        JaxWebBrowser.Init();
-        Assert.Equal("40\n41\n", Output);
-        Assert.Equal(300, Settings.Instance.WaitForCompleteTimeOut);
-        Assert.Equal(300, Settings.Instance.WaitUntilExistsTimeOut);
-        Assert.Equal(100, Settings.Instance.SleepTime);
+        var script = Path.Combine(dir, "web.js");
+        File.WriteAllText(script, "var url = '" + url + "', dir = '" + dir + "/'\nvar web = new JaxWebBrowser()\nweb.GoTo(url)\n" + lines);
+        var p = Process.Start(new ProcessStartInfo("bash", "run.sh jscript " + script) { WorkingDirectory = Root, UseShellExecute = false, RedirectStandardOutput = true });
+        var s = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return s.Replace("\r", "");
+    }
+
+    string Last { get { lock (received) return received[received.Count - 1]; } }
+
+    [Fact]
+    public void InitPrintsMarkersAndReplacesTheSettings()
+    {
+        Assert.Equal("40\n41\n300 300 100\n", Run("JaxWebBrowser.Init()\nprint(Settings.Instance.WaitForCompleteTimeOut + ' ' + Settings.Instance.WaitUntilExistsTimeOut + ' ' + Settings.Instance.SleepTime)"));
     }
 
     [Fact]
     public void DownloadUrlSavesTheFileAndIsFalseWhenNothingArrives()
     {
-        var file = Path.Combine(dir, "sub", "f.bin");
-        Assert.True(web.DownloadUrl(url + "file.bin", file, 5, 5));
-        Assert.Equal("file body", File.ReadAllText(file));
-        Assert.Equal(url + "file.bin\n" + file + "\n", Output);
-        Assert.False(web.DownloadUrl(url + "missing", file, 1, 1));
-        Assert.False(File.Exists(file));
+        var s = Run("print(web.DownloadUrl(url + 'file.bin', dir + 'sub/f.bin', 5, 5))\nprint(File.ReadAllText(dir + 'sub/f.bin'))\n"
+            + "print(web.DownloadUrl(url + 'missing', dir + 'sub/f.bin', 1, 1))");
+        Assert.Equal(url + "file.bin\n" + dir + "/sub/f.bin\ntrue\nfile body\n" + url + "missing\n" + dir + "/sub/f.bin\nfalse\n", s);
+        Assert.False(File.Exists(dir + "/sub/f.bin"));
     }
 
     [Fact]
     public void DownloadLinkClicksTheLinkAndIsFalseWithoutIt()
     {
-        var file = Path.Combine(dir, "f.bin");
-        Assert.True(web.DownloadLink("file.bin", file, 5, 5));
-        Assert.Equal("file body", File.ReadAllText(file));
-        Assert.False(web.DownloadLink(url + "none.bin", file, 1, 1));
-        Assert.Equal("Control not found!\n", Output);
+        Assert.Equal("true\nControl not found!\nfalse\n", Run("print(web.DownloadLink('file.bin', dir + 'f.bin', 5, 5))\nprint(web.DownloadLink(url + 'none.bin', dir + 'g.bin', 1, 1))"));
+        Assert.Equal("GET /file.bin", Last);
+        Assert.Equal("file body", File.ReadAllText(dir + "/f.bin"));
     }
 
     [Fact]
     public void SetTextFieldByNameTypesTheValue()
     {
-        web.SetTextFieldByName("user", "ann lee");
-        web.SetTextFieldByName("note", "x=1&y");
-        web.SetTextFieldByName("nobody", "x");
-        Assert.Equal("TextField not found!\n", Output);
-        web.ClickButtonById("goid");
+        Assert.Equal("TextField not found!\n", Run("web.SetTextFieldByName('user', 'ann lee')\nweb.SetTextFieldByName('note', 'x=1&y')\nweb.SetTextFieldByName('nobody', 'x')\nweb.ClickButtonById('goid')"));
         Assert.Equal("POST /send user=ann+lee&note=x%3D1%26y&color=r&go=Send", Last);
     }
 
     [Fact]
     public void SetTextFieldByIdTypesTheValue()
     {
-        web.SetTextFieldById("uid", "bob");
-        web.SetTextFieldById("user", "x");
-        Assert.Equal("TextField not found!\n", Output);
-        web.ClickButtonByName("go");
+        Assert.Equal("TextField not found!\n", Run("web.SetTextFieldById('uid', 'bob')\nweb.SetTextFieldById('user', 'x')\nweb.ClickButtonByName('go')"));
         Assert.Equal("POST /send user=bob&note=a+%26+b&color=r&go=Send", Last);
     }
 
     [Fact]
     public void SetSelectListSelectsTheItemByText()
     {
-        web.SetSelectList("id", "ignored", "cid", "Green");
-        web.SetSelectList("name", "ignored", "nothing", "Red");
-        web.ClickButtonByValue("Send");
+        Assert.Equal("", Run("web.SetSelectList('id', 'ignored', 'cid', 'Green')\nweb.SetSelectList('name', 'ignored', 'nothing', 'Red')\nweb.ClickButtonByValue('Send')"));
         Assert.Equal("POST /send user=&note=a+%26+b&color=g&go=Send", Last);
     }
 
     [Fact]
     public void ClickButtonByValueSendsItsFormAndMovesToTheAnswer()
     {
-        web.SetTextFieldByName("user", "cy");
-        web.ClickButtonByValue("Send");
-        Assert.Equal("POST /send user=cy&note=a+%26+b&color=r&go=Send", Last);
-        Assert.Equal(url + "send", web.Url);
-        web.ClickButtonByValue("Send");
-        Assert.Equal("POST /send user=&note=a+%26+b&color=r&go=Send", Last);
+        Assert.Equal(url + "send\n", Run("web.SetTextFieldByName('user', 'cy')\nweb.ClickButtonByValue('Send')\nprint(web.Url)\nweb.ClickButtonByValue('Send')"));
+        Assert.Equal(new[] { "POST /send user=cy&note=a+%26+b&color=r&go=Send", "POST /send user=&note=a+%26+b&color=r&go=Send" }, received.GetRange(1, 2));
     }
 
     [Fact]
     public void ClickButtonByIdSendsAGetForm()
     {
-        web.SetTextFieldByName("q", "two words");
-        web.ClickButtonById("fid");
+        Run("web.SetTextFieldByName('q', 'two words')\nweb.ClickButtonById('fid')");
         Assert.Equal("GET /search?q=two+words&find=f", Last);
     }
 
     [Fact]
     public void ClickButtonByNameSendsOnlyThatButtonsForm()
     {
-        web.SetTextFieldByName("user", "dee");
-        web.SetTextFieldByName("q", "other form");
-        web.ClickButtonByName("find");
+        Run("web.SetTextFieldByName('user', 'dee')\nweb.SetTextFieldByName('q', 'other form')\nweb.ClickButtonByName('find')");
         Assert.Equal("GET /search?q=other+form&find=f", Last);
     }
 
     [Fact]
     public void ClickLinkByUrlFollowsTheHref()
     {
-        web.ClickLinkByUrl(url + "other");
+        Assert.Equal(url + "other\n", Run("web.ClickLinkByUrl(url + 'other')\nprint(web.Url)"));
         Assert.Equal("GET /other", Last);
-        Assert.Equal(url + "other", web.Url);
     }
 
     [Fact]
     public void FireEventFiresAtTheFoundControl()
     {
-        web.FireEvent("SelectList", "name", "color", "onchange");
-        web.FireEvent("Link", "url", "/other", "onclick");
-        Assert.Equal(new[] { "FireEvent onchange select color", "FireEvent onclick a " }, web.Log.FindAll(s => s.StartsWith("FireEvent")));
+        Assert.Equal("FireEvent onchange select color\nFireEvent onclick a \n",
+            Run("web.FireEvent('SelectList', 'name', 'color', 'onchange')\nweb.FireEvent('Link', 'url', '/other', 'onclick')\nfor (var i = 1; i < web.Log.Count; i++) print(web.Log[i])"));
         Assert.Single(received);
     }
 
     [Fact]
     public void FindControlPrintsErrorForAnUnknownKind()
     {
-        Assert.Null(web.FindControl("CheckBox", "name", "news"));
-        Assert.Equal("Error\n", Output);
-        Assert.IsType<TextField>(web.FindControl("TextField", null, "start"));
+        Assert.Equal("Error\ntrue\nTextField\n", Run("print(web.FindControl('CheckBox', 'name', 'news') == null)\nprint(web.FindControl('TextField', null, 'start').GetType().Name)"));
     }
 }

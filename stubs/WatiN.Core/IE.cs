@@ -44,6 +44,8 @@ namespace WatiN.Core
 		internal void Navigate(HttpRequestMessage request)
 		{
 			Log.Add(request.Method + " " + request.RequestUri + (request.Content == null ? "" : " " + request.Content.ReadAsStringAsync().Result));
+			// No connection is kept open: Mono aborts at exit when one still waits in the thread pool.
+			request.Headers.ConnectionClose = true;
 			HttpResponseMessage r;
 			try { r = http.SendAsync(request, HttpCompletionOption.ResponseHeadersRead).Result; }
 			catch (AggregateException e) { Log.Add("failed: " + e.InnerException.Message); return; }
