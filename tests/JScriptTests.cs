@@ -21,7 +21,7 @@ public class JScriptTests
 
     static object InFrame(object thisob, object[] locals, string code, out object[] after)
     {
-        StackFrame.PushStackFrameForMethod(thisob, new[] { new JSLocalField("a", typeof(object).TypeHandle, 0), new JSLocalField("b", typeof(object).TypeHandle, 1) }, engine);
+        StackFrame.PushStackFrameForMethod(thisob, new[] { new JSLocalField("la", typeof(object).TypeHandle, 0), new JSLocalField("lb", typeof(object).TypeHandle, 1) }, engine);
         try
         {
             object[] vars = ((StackFrame)engine.ScriptObjectStackTop()).localVars;
@@ -51,11 +51,11 @@ public class JScriptTests
     public void FrameLocalsAndThisResolveAndWritesGoBack()
     {
         object[] after;
-        Assert.Equal("x1", InFrame(new Owner(), new object[] { "x", 1.0 }, "b = b + 1; a + (b - 1)", out after));
+        Assert.Equal("x1", InFrame(new Owner(), new object[] { "x", 1.0 }, "lb = lb + 1; la + (lb - 1)", out after));
         Assert.Equal(2.0, after[1]);
         Assert.Equal("owner!", InFrame(new Owner(), new object[] { null, null }, "Shout(Title)", out after));
         Assert.Equal("owner", InFrame(new Owner(), new object[] { null, null }, "this.Title", out after));
-        InFrame(new Owner(), new object[] { "in", null }, "function t2f() { return typeof a } var t2v = a", out after);
+        InFrame(new Owner(), new object[] { "in", null }, "function t2f() { return typeof la } var t2v = la", out after);
         Assert.Equal("undefined", Eval("t2f()"));
         Assert.Equal("in", Eval("t2v"));
         Assert.True(Microsoft.JScript.Binding.IsMissing(((IActivationObject)engine.ScriptObjectStackTop()).GetMemberValue("t2none", 0)));
