@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 public class EditorDeleteTests
@@ -54,6 +55,37 @@ public class EditorDeleteTests
             ed.Box.Select(0, 10);
             Assert.Equal("Trim blanks, 5 lines", ed.Run("Trim Blanks"));
             Assert.Equal("a\n\nb\nc ", ed.Box.Text);
+        }
+    }
+
+    [Fact]
+    public void ReplaceTextOrPatternAndSayHowMany()
+    {
+        using (var ed = new EditorHarness())
+        {
+            ed.NewDocument("a.b ab a.b");
+            Assert.Equal("2 replaced", EditorEditTests.RunWith(ed, "Replace", "a.b", "$x"));
+            Assert.Equal("$x ab $x", ed.Box.Text);
+            Assert.Equal("1 replaced", EditorEditTests.RunWith(ed, "Replace with Regular Expression", @"(a)(b)", "$2$1"));
+            Assert.Equal("$x ba $x", ed.Box.Text);
+            Assert.Equal("No match", EditorEditTests.RunWith(ed, "Replace", "zz", "y"));
+            Assert.Equal("Cancelled", EditorEditTests.RunWith(ed, "Replace", "zz", null));
+        }
+    }
+
+    [Fact]
+    public void DeleteFileAfterConfirming()
+    {
+        using (var ed = new EditorHarness())
+        {
+            var doc = ed.NewDocument("x");
+            Assert.Equal("No file", ed.Run("Delete File"));
+            var sFile = Path.Combine(ed.Dir, "gone.txt");
+            doc.Save(sFile);
+            Assert.Equal("Cancelled", EditorEditTests.RunWith(ed, "Delete File", "No"));
+            Assert.True(File.Exists(sFile));
+            Assert.Equal("Deleted gone.txt", EditorEditTests.RunWith(ed, "Delete File", "Yes"));
+            Assert.False(File.Exists(sFile));
         }
     }
 }

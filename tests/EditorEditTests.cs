@@ -1,8 +1,32 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
+using D = DialogDriver;
 
 public class EditorEditTests
 {
+    // Runs a command and answers its dialogs in turn: a string fills the input box, a number picks
+    // that row of the list, "Yes"/"No" press that button, null cancels; gives the status text.
+    public static string RunWith(EditorHarness ed, string sCaption, params object[] answers)
+    {
+        return D.Run(() => ed.Run(sCaption), answers.Select(answer => (Action<Form>)(form =>
+        {
+            var controls = form.Controls.Cast<Control>().SelectMany(Descendants).ToList();
+            if (answer == null) D.Key(form, Keys.Escape);
+            else if (answer is int) { ((ListBox)controls.First(c => c is ListBox)).SelectedIndex = (int)answer; D.Key(form, Keys.Enter); }
+            else if (controls.Any(c => c.Name == "Button_" + answer)) D.Click(form, "Button_" + answer);
+            else { controls.First(c => c is TextBox && !((TextBox)c).ReadOnly).Text = (string)answer; D.Key(form, Keys.Enter); }
+        })).ToArray());
+    }
+
+    static Control[] Descendants(Control c)
+    {
+        return new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Descendants)).ToArray();
+    }
+
     [Fact]
     public void SelectAndUnselectAll()
     {
@@ -196,6 +220,59 @@ public class EditorEditTests
             Assert.Equal("  if\n  x\n  y", ed.Box.Text);
             ed.Box.Select(0, 0);
             Assert.Equal("No line above", ed.Run("Align"));
+        }
+    }
+
+    [Fact]
+    public void PasteFileInsertsItsText()
+    {
+        using (var ed = new EditorHarness())
+        {
+            var sFile = Path.Combine(ed.Dir, "p.txt");
+            File.WriteAllText(sFile, "pasted\r\n");
+            ed.NewDocument("ab");
+            ed.Box.Select(1, 0);
+            Assert.Equal("Paste p.txt", RunWith(ed, "Paste File", sFile));
+            Assert.Equal("apasted\nb", ed.Box.Text);
+            Assert.Equal("File not found: nothing.txt", RunWith(ed, "Paste File", "nothing.txt"));
+            Assert.Equal("Cancelled", RunWith(ed, "Paste File", new object[] { null }));
+        }
+    }
+
+    [Fact]
+    public void YieldEncodingAndHardLineBreak()
+    {
+        using (var ed = new EditorHarness())
+        {
+            ed.NewDocument("caf\u00e9");
+            Assert.Equal("windows-1252", RunWith(ed, "Yield Encoding", 4));
+            Assert.Equal("caf\u00c3\u00a9", ed.Box.Text);
+            ed.Box.Text = "  aaa bbb ccc ddd\nshort";
+            Assert.Equal("Width 10", RunWith(ed, "Hard Line Break", "10"));
+            Assert.Equal("  aaa bbb\nccc ddd\nshort", ed.Box.Text);
+            Assert.Equal("Not a width: x", RunWith(ed, "Hard Line Break", "x"));
+            Assert.Equal("Nothing entered", RunWith(ed, "Hard Line Break", ""));
+        }
+    }
+
+    [Fact]
+    public void JustifyStyleBaselineAndFont()
+    {
+        using (var ed = new EditorHarness())
+        {
+            ed.NewDocument("some text");
+            ed.Box.Select(0, 4);
+            Assert.Equal("Center", RunWith(ed, "Justify", 1));
+            Assert.Equal(HorizontalAlignment.Center, ed.Box.SelectionAlignment);
+            RunWith(ed, "Style", 0);
+            Assert.True(ed.Box.SelectionFont.Bold);
+            Assert.Equal("Regular", RunWith(ed, "Style", 4));
+            Assert.False(ed.Box.SelectionFont.Bold);
+            Assert.Equal("Superscript", RunWith(ed, "Baseline", 1));
+            var sFirst = FontFamily.Families.Select(f => f.Name).OrderBy(n => n).First();
+            Assert.Equal("Font " + sFirst, RunWith(ed, "Set Selection Font", 0));
+            Assert.Equal(sFirst, ed.Box.SelectionFont.Name);
+            Assert.Equal("Cancelled", RunWith(ed, "Style", new object[] { null }));
         }
     }
 }
