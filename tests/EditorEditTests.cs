@@ -135,6 +135,8 @@ public class EditorEditTests
             ed.Box.Select(3, 0);
             Assert.Equal("Quote 1 lines", ed.Run("Quote"));
             Assert.Equal("a\n> " + sLong + "\nb", ed.Box.Text);
+            Assert.Equal(5, ed.Box.SelectionStart);
+            Assert.Equal("", ed.Box.SelectedText);
             ed.Box.Select(0, ed.Box.TextLength);
             ed.Run("Quote");
             ed.Run("Unquote");

@@ -253,15 +253,19 @@ public partial class MdiFrame : Form
         Say(sName);
     }
 
-    // Replaces the current or selected lines by the changed ones, keeps them selected; gives their number.
+    // Replaces the current or selected lines by the changed ones and keeps them selected (or, with no
+    // selection, the cursor where it was in its line); gives their number.
     private int ChangeLines(Func<string[], IEnumerable<string>> change)
     {
         var box = ActiveBox;
-        var lines = SelectCurrentLines().Split('\n');
+        int pos = box.SelectionStart, length = box.SelectedText.Length;
+        var sOld = SelectCurrentLines();
+        var lines = sOld.Split('\n');
         int start = box.SelectionStart;
         var sText = string.Join("\n", change(lines));
         box.SelectedText = sText;
-        box.Select(start, sText.Length);
+        if (length > 0) box.Select(start, sText.Length);
+        else box.Select(Math.Max(pos + sText.Length - sOld.Length, start), 0);
         return lines.Length;
     }
 
