@@ -35,9 +35,13 @@ public static class DialogDriver
 			if (next == 0 && Environment.GetEnvironmentVariable("DIALOG_SHOT") != null)
 				System.Diagnostics.Process.Start("import", "-window root " + Environment.GetEnvironmentVariable("DIALOG_SHOT")).WaitForExit();
 			running.Add(top);
-			try { steps[next++](top); }
-			catch (Exception ex) { error = ex; top.Close(); }
-			finally { running.Remove(top); }
+			Action<Form> step = steps[next++];
+			// Run from the form's message queue, not inside Tick: Mono fires no Tick while one runs.
+			top.BeginInvoke(new Action(() => {
+				try { step(top); }
+				catch (Exception ex) { error = ex; top.Close(); }
+				finally { running.Remove(top); }
+			}));
 		};
 		timer.Start();
 		try {
