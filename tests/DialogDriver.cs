@@ -32,12 +32,16 @@ public static class DialogDriver
 			// A form counts as up once it was seen on an earlier tick (its Load and Shown are done).
 			if (top != seen) { seen = top; return; }
 			if (top == null || running.Contains(top) || next >= steps.Length || error != null) return;
-			if (next == 0 && Environment.GetEnvironmentVariable("DIALOG_SHOT") != null)
-				System.Diagnostics.Process.Start("import", "-window root " + Environment.GetEnvironmentVariable("DIALOG_SHOT")).WaitForExit();
 			running.Add(top);
 			Action<Form> step = steps[next++];
 			// Run from the form's message queue, not inside Tick: Mono fires no Tick while one runs.
 			top.BeginInvoke(new Action(() => {
+				string shot = Environment.GetEnvironmentVariable("DIALOG_SHOT");
+				if (step == steps[0] && shot != null) {
+					System.Threading.Thread.Sleep(300);
+					Application.DoEvents();
+					System.Diagnostics.Process.Start("import", "-window root " + shot).WaitForExit();
+				}
 				try { step(top); }
 				catch (Exception ex) { error = ex; top.Close(); }
 				finally { running.Remove(top); }

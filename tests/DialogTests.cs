@@ -29,7 +29,7 @@ public class DialogTests
         f.AddBand();
         f.AddPickBox("Color", Arr("red", "green", "blue"), true, null);
         f.AddMultiPickBox("Sizes", Arr("S", "M", "L"), Arr(false, true, false), false, null);
-        f.AddMultiCheckBox("Extras", Arr("x", "y"), Arr(true, false), false, null);
+        f.AddMultiCheckBox("Extras", Arr("x", "y"), null, false, null);
         f.AddBand();
         f.AddMaskedInputBox("Phone", "", "000-0000");
         f.AddDatePickerBox("Date", new DateTime(2020, 1, 2), null, null);
@@ -48,14 +48,14 @@ public class DialogTests
         Assert.True(C<TextBox>(f, "TextBox_Password").UseSystemPasswordChar);
         Assert.False(C<TextBox>(f, "TextBox_Name").UseSystemPasswordChar);
         Assert.Equal(DialogResult.OK, D.Run(() => f.ShowDialog(),
-            d => { D.Set(d, "TextBox_Name", "Bob"); D.Set(d, "ListBox_Color", 2); D.Set(d, "MaskedTextBox_Phone", "5551234"); D.Set(d, "NumericUpDown_Count", 7); D.Set(d, "TextBox_Name", "Bob"); },
+            d => { D.Set(d, "TextBox_Name", "Bob"); D.Set(d, "ListBox_Color", 2); D.Set(d, "MaskedTextBox_Phone", "5551234"); D.Set(d, "NumericUpDown_Count", 7); C<CheckedListBox>(f, "CheckedListBox_Extras").SetItemChecked(1, true); D.Set(d, "TextBox_Name", "Bob"); },
             d => { Assert.Equal("Your full name", D.Status(d)); D.Key(d, Keys.Enter); }));
         Assert.Equal("Bob", C<TextBox>(f, "TextBox_Name").Text);
         ListBox color = C<ListBox>(f, "ListBox_Color");
         Assert.Equal("red", color.SelectedItem);
         Assert.Equal(0, Support.GetItemData(color, color.SelectedIndex));
         Assert.Equal(new[] { 1 }, C<ListBox>(f, "ListBox_Sizes").SelectedIndices.Cast<int>());
-        Assert.Equal(new[] { 0 }, C<CheckedListBox>(f, "CheckedListBox_Extras").CheckedIndices.Cast<int>());
+        Assert.Equal(new[] { 1 }, C<CheckedListBox>(f, "CheckedListBox_Extras").CheckedIndices.Cast<int>());
         Assert.Equal("555-1234", C<MaskedTextBox>(f, "MaskedTextBox_Phone").Text);
         Assert.Equal(new DateTime(2020, 1, 2), C<DateTimePicker>(f, "DatePicker_Date").Value.Date);
         Assert.Equal(new TimeSpan(10, 30, 0), C<DateTimePicker>(f, "TimePicker_Time").Value.TimeOfDay);
@@ -158,12 +158,14 @@ public class DialogTests
     }
 
     [Fact]
-    public void ConfirmShowAndBrowseForFolderAnswer()
+    public void LbcConfirmShowBrowseForFolderAndInputAnswer()
     {
         Assert.Equal("Y", D.Run(() => Lbc.DialogConfirm("Save", "Save changes?", "Y"), d => D.Key(d, Keys.Enter)));
         Assert.Equal("N", D.Run(() => Lbc.DialogConfirm("Save", "Save changes?", "N"), d => D.Key(d, Keys.Enter)));
         Assert.Equal("", D.Run(() => Lbc.DialogConfirm("Save", "Save changes?", "Y"), d => D.Key(d, Keys.Escape)));
         Assert.Equal("done", D.Run(() => { Lbc.DialogShow("Note", "All done"); return "done"; }, d => { Assert.Equal("All done", D.Find(d, "TextBox_").Text); D.Key(d, Keys.Enter); }));
         Assert.Equal("", D.Run(() => Lbc.DialogBrowseForFolder("Folder", "/tmp"), d => D.Key(d, Keys.Escape)));
+        Assert.Equal("b", D.Run(() => Lbc.DialogInput("Find", "Text", "a"), d => { D.Set(d, "TextBox_Text", "b"); D.Key(d, Keys.Enter); }));
+        Assert.Null(D.Run(() => Lbc.DialogInput("Find", "Text", "a"), d => D.Key(d, Keys.Escape)));
     }
 }
