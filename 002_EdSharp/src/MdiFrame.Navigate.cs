@@ -298,12 +298,12 @@ public partial class MdiFrame : Form
     private void GoToIndentedLine(bool bForward, Func<int, int, bool> test, string sName)
     {
         var s = ActiveBox.Text;
-        int i = LineStart(s, ActiveBox.SelectionStart), iIndent = Indentation(s, i);
+        int i = LineStart(s, ActiveBox.SelectionStart), iIndent = IndentWidth(s, i);
         while (bForward ? (i = LineEnd(s, i) + 1) <= s.Length : i > 0 && (i = LineStart(s, i - 1)) >= 0)
         {
-            if (i + Indentation(s, i) < LineEnd(s, i) && test(Indentation(s, i), iIndent))
+            if (i + IndentWidth(s, i) < LineEnd(s, i) && test(IndentWidth(s, i), iIndent))
             {
-                GoTo(i + Indentation(s, i), 0, null);
+                GoTo(i + IndentWidth(s, i), 0, null);
                 return;
             }
         }
@@ -443,7 +443,7 @@ public partial class MdiFrame : Form
     }
 
     // The number of spaces and tabs that start the line at iStart.
-    private static int Indentation(string s, int iStart)
+    private static int IndentWidth(string s, int iStart)
     {
         int i = iStart;
         while (i < s.Length && (s[i] == ' ' || s[i] == '\t')) i++;
