@@ -233,16 +233,16 @@ public class EditorNavigateTests
     {
         using (var ed = new EditorHarness())
         {
-            ed.NewDocument("One two. Three!\n\nNext para here.\nStill it.");
+            ed.NewDocument("One two. Three\n\nNext para here.\nStill it.");
             Cursor(ed, 1);
             Assert.Equal("two.", ed.Run("Next Chunk"));
             Assert.Equal("One", ed.Run("Prior Chunk"));
-            Assert.Equal("Three!", ed.Run("Next Sentence"));
+            Assert.Equal("Three", ed.Run("Next Sentence"));
             Assert.Equal("One two.", ed.Run("Prior Sentence"));
             Assert.Equal("Next para here.\nStill it.", ed.Run("Next Paragraph"));
-            Assert.Equal(17, ed.Box.SelectionStart);
+            Assert.Equal(16, ed.Box.SelectionStart);
             Assert.Equal("No next paragraph", ed.Run("Next Paragraph"));
-            Assert.Equal("One two. Three!", ed.Run("Prior Paragraph"));
+            Assert.Equal("One two. Three", ed.Run("Prior Paragraph"));
         }
     }
 

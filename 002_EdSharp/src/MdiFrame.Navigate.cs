@@ -68,7 +68,8 @@ public partial class MdiFrame : Form
         commands[this.menuNavigatePriorIndent] = () => GoToIndentedLine(false, (i, iCurrent) => i != iCurrent, "indent");
         commands[this.menuNavigateNextChunk] = () => GoToUnit(true, Matches(@"\S+", RegexOptions.None), "chunk");
         commands[this.menuNavigatePriorChunk] = () => GoToUnit(false, Matches(@"\S+", RegexOptions.None), "chunk");
-        const string sSentence = @"[^\s.!?][^.!?]*[.!?]*";
+        // A sentence ends at its punctuation, or where its paragraph ends.
+        const string sSentence = @"[^\s.!?]([^.!?\n]|\n(?=[^\S\n]*\S))*[.!?]*";
         commands[this.menuNavigateNextSentence] = () => GoToUnit(true, Matches(sSentence, RegexOptions.None), "sentence");
         commands[this.menuNavigatePriorSentence] = () => GoToUnit(false, Matches(sSentence, RegexOptions.None), "sentence");
         const string sParagraph = @"^[^\S\n]*\S.*(\n[^\S\n]*\S.*)*";
