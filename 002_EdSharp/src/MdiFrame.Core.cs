@@ -263,6 +263,15 @@ public class DocumentWindow : Form
         Text = FilePath.Length == 0 ? "Untitled" : Path.GetFileName(FilePath);
     }
 
+    // Mono leaves an MDI child's title bar as it was when its text changes: have it painted again (WM_NCPAINT).
+    protected override void OnTextChanged(EventArgs e)
+    {
+        base.OnTextChanged(e);
+        if (!IsHandleCreated) return;
+        var m = Message.Create(Handle, 0x85, (IntPtr)1, IntPtr.Zero);
+        WndProc(ref m);
+    }
+
     public void Save(string sPath)
     {
         File.WriteAllText(sPath, Box.Text.Replace("\n", "\r\n"));
