@@ -81,7 +81,8 @@ public partial class MdiFrame : Form
         commands[this.menuMiscEvaluateExpression] = () =>
         {
             var box = ActiveBox;
-            int start, end = box.SelectionStart + box.SelectionLength;
+            // SelectedText's length: Mono's SelectionLength counts a line break as two characters.
+            int start, end = box.SelectionStart + box.SelectedText.Length;
             if (box.SelectionLength == 0) LineBounds(box.SelectionStart, out start, out end);
             else start = box.SelectionStart;
             var result = Evaluate(box.Text.Substring(start, end - start));
@@ -124,7 +125,7 @@ public partial class MdiFrame : Form
             var command = CompilerValue("Compile");
             if (doc.FilePath.Length == 0) throw Stop("No file");
             if (command.Length == 0) throw Stop("No compile command for " + CompilerName);
-            if (doc.Modified) doc.Save(doc.FilePath);
+            doc.Save(doc.FilePath);
             lastOutput = CommandPrompt.Run(command.Replace("%1", doc.FilePath), Path.GetDirectoryName(doc.FilePath)).Trim();
             var pattern = CompilerValue("ErrorPattern");
             var error = Regex.Match(lastOutput, pattern.Length == 0 ? "$^" : pattern);
@@ -261,7 +262,7 @@ public partial class MdiFrame : Form
     // Evaluates JScript code with the project's JScript runtime and gives the result as text.
     private static string Evaluate(string sCode)
     {
-        return Convert.ToString(Microsoft.JScript.Eval.JScriptEvaluate(sCode, Microsoft.JScript.Vsa.VsaEngine.CreateEngine()), CultureInfo.InvariantCulture);
+        return Microsoft.JScript.Convert.ToString(Microsoft.JScript.Eval.JScriptEvaluate(sCode, Microsoft.JScript.Vsa.VsaEngine.CreateEngine()));
     }
 
     private void GoToLine(int iLine)
