@@ -289,6 +289,8 @@ var __type = function (t, get, set, call, make) {
 			{
 				if (frame != null)
 				{
+					// Syntax errors are reported against the code as given, not the with block around it.
+					new Acornima.Parser().ParseScript(code);
 					scope = new FrameScope(this, frame);
 					js.Global.Set("__frame", scope);
 					code = "with (__frame) {" + (frame.thisObject != null ? RewriteThis(code) : code) + "\n}";
