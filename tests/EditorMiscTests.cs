@@ -386,6 +386,7 @@ public class EditorMiscTests
             Assert.Equal(14, first.Box.Font.Size);
             Assert.Equal("Navy", first.Box.ForeColor.Name);
             Assert.Equal(family + ",14", EdSharp.App.ReadOption("DefaultFont", ""));
+            Assert.Equal("Navy", ed.NewDocument("three").Box.ForeColor.Name);
         }
     }
 

@@ -71,6 +71,7 @@ public partial class MdiFrame : Form
     public void AddMessage(string sText)
     {
         SpokenMessages.Add(sText);
+        Brinotia.Acc.Say(sText);
         ShowStatus(sText);
     }
 
@@ -170,6 +171,12 @@ public partial class MdiFrame : Form
     public DocumentWindow NewDocument(string sText, string sPath)
     {
         var doc = new DocumentWindow(sText, sPath);
+        // The default font and color (Set Default Font and Color) apply to every new window.
+        var font = App.ReadOption("DefaultFont", "").Split(',');
+        float size;
+        if (font.Length == 2 && float.TryParse(font[1], out size)) doc.Box.Font = new System.Drawing.Font(font[0], size);
+        var color = App.ReadOption("DefaultColor", "");
+        if (color.Length > 0) doc.Box.ForeColor = System.Drawing.Color.FromName(color);
         doc.MdiParent = this;
         doc.Show();
         doc.Activate();
