@@ -12,8 +12,12 @@ fi
 summary=$(mktemp)
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 cd tests/bin/Debug
+# The runner runs from the tests' folder, with the tests in its own AppDomain (-noappdomain): Mono can crash
+# unloading a test AppDomain that Windows Forms used, and the programs find their files beside them.
+cp -u "$(dirname "$runner")"/xunit.console.exe* "$(dirname "$runner")"/xunit.runner.*.dll .
+runner=./xunit.console.exe
 set +e
-mono "$runner" Tests.dll -noshadow -parallel none "$@" | tee "$summary"
+mono "$runner" Tests.dll -noshadow -noappdomain -parallel none "$@" | tee "$summary"
 rc=${PIPESTATUS[0]}
 set -e
 line=$(grep -aE "Total: [0-9]+" "$summary" | tail -1)
