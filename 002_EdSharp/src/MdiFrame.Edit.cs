@@ -309,7 +309,7 @@ public partial class MdiFrame : Form
     // The blanks that start the line beginning at index iStart.
     private static string Indentation(string sText, int iStart)
     {
-        return Regex.Match(sText.Substring(iStart), @"^[ \t]*").Value;
+        return new Regex(@"\G[ \t]*").Match(sText, iStart).Value;
     }
 
     // The chunk (run of non-blank characters) at or just before index i, else the next one.

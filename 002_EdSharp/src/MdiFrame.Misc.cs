@@ -280,10 +280,8 @@ public partial class MdiFrame : Form
     // The start and end of the hard line at iPos.
     private void LineBounds(int iPos, out int iStart, out int iEnd)
     {
-        var s = ActiveBox.Text;
-        iStart = iPos == 0 ? 0 : s.LastIndexOf('\n', iPos - 1) + 1;
-        iEnd = s.IndexOf('\n', iPos);
-        if (iEnd < 0) iEnd = s.Length;
+        iStart = HardLineStart(ActiveBox.Text, iPos);
+        iEnd = HardLineEnd(ActiveBox.Text, iPos);
     }
 
     // Replaces the selection or document by its text changed by f; a final line break stays out of f's way.

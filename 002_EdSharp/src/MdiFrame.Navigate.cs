@@ -173,7 +173,7 @@ public partial class MdiFrame : Form
         var s = ActiveBox.Text;
         int iStart = 0;
         for (int i = 1; i < iLine && s.IndexOf('\n', iStart) >= 0; i++) iStart = s.IndexOf('\n', iStart) + 1;
-        GoTo(iStart + Math.Max(0, Math.Min(iColumn - 1, LineEnd(s, iStart) - iStart)), 0, null);
+        GoTo(iStart + Math.Max(0, Math.Min(iColumn - 1, HardLineEnd(s, iStart) - iStart)), 0, null);
     }
 
     private void GoToPercent(string sValue)
@@ -206,8 +206,8 @@ public partial class MdiFrame : Form
     private void GoToLineCharacter(bool bHome)
     {
         var s = ActiveBox.Text;
-        int iStart = LineStart(s, ActiveBox.SelectionStart);
-        var sLine = s.Substring(iStart, LineEnd(s, iStart) - iStart);
+        int iStart = HardLineStart(s, ActiveBox.SelectionStart);
+        var sLine = s.Substring(iStart, HardLineEnd(s, iStart) - iStart);
         if (sLine.Trim().Length == 0) { Say("Blank"); return; }
         int i = iStart + (bHome ? sLine.Length - sLine.TrimStart().Length : sLine.TrimEnd().Length - 1);
         GoTo(i, 0, s[i].ToString());
@@ -299,12 +299,12 @@ public partial class MdiFrame : Form
     private void GoToIndentedLine(bool bForward, Func<int, int, bool> test, string sName)
     {
         var s = ActiveBox.Text;
-        int i = LineStart(s, ActiveBox.SelectionStart), iIndent = IndentWidth(s, i);
-        while (bForward ? (i = LineEnd(s, i) + 1) <= s.Length : i > 0 && (i = LineStart(s, i - 1)) >= 0)
+        int i = HardLineStart(s, ActiveBox.SelectionStart), iIndent = Indentation(s, i).Length;
+        while (bForward ? (i = HardLineEnd(s, i) + 1) <= s.Length : i > 0 && (i = HardLineStart(s, i - 1)) >= 0)
         {
-            if (i + IndentWidth(s, i) < LineEnd(s, i) && test(IndentWidth(s, i), iIndent))
+            if (i + Indentation(s, i).Length < HardLineEnd(s, i) && test(Indentation(s, i).Length, iIndent))
             {
-                GoTo(i + IndentWidth(s, i), 0, null);
+                GoTo(i + Indentation(s, i).Length, 0, null);
                 return;
             }
         }
@@ -349,9 +349,9 @@ public partial class MdiFrame : Form
     {
         var rx = new Regex(App.ReadOption("NavigatePart", DefaultNavigatePart));
         var parts = new List<Unit>();
-        for (int i = 0; i <= s.Length; i = LineEnd(s, i) + 1)
+        for (int i = 0; i <= s.Length; i = HardLineEnd(s, i) + 1)
         {
-            var sLine = s.Substring(i, LineEnd(s, i) - i);
+            var sLine = s.Substring(i, HardLineEnd(s, i) - i);
             if (rx.IsMatch(sLine)) parts.Add(new Unit(i, i + sLine.Length, sLine.Trim()));
         }
         return parts;
@@ -377,7 +377,7 @@ public partial class MdiFrame : Form
     private void GoToSection()
     {
         var s = ActiveBox.Text;
-        int iStart = LineStart(s, ActiveBox.SelectionStart), iEnd = LineEnd(s, iStart);
+        int iStart = HardLineStart(s, ActiveBox.SelectionStart), iEnd = HardLineEnd(s, iStart);
         var sLine = s.Substring(iStart, iEnd - iStart).Trim();
         var section = Sections(s).FindIndex(u => u.Text.Length > 0 && string.Equals(u.Text, sLine, StringComparison.OrdinalIgnoreCase) && (u.Start < iStart || u.Start > iEnd));
         if (sLine.Length == 0 || section < 0) Say("No section: " + sLine);
@@ -391,9 +391,9 @@ public partial class MdiFrame : Form
         int iPos = ActiveBox.SelectionStart;
         var section = Sections(s).Find(u => iPos <= u.End);
         if (section.Text.Length == 0) { Say("No heading"); return; }
-        for (int i = 0; i <= s.Length; i = LineEnd(s, i) + 1)
+        for (int i = 0; i <= s.Length; i = HardLineEnd(s, i) + 1)
         {
-            if (LineStart(s, section.Start) != i && string.Equals(s.Substring(i, LineEnd(s, i) - i).Trim(), section.Text, StringComparison.OrdinalIgnoreCase))
+            if (HardLineStart(s, section.Start) != i && string.Equals(s.Substring(i, HardLineEnd(s, i) - i).Trim(), section.Text, StringComparison.OrdinalIgnoreCase))
             {
                 GoTo(i, 0, section.Text);
                 return;
@@ -423,19 +423,8 @@ public partial class MdiFrame : Form
         var box = ActiveBox;
         box.Select(iPos, iLength);
         box.ScrollToCaret();
-        if (sSay == null) sSay = box.Text.Substring(LineStart(box.Text, iPos), LineEnd(box.Text, iPos) - LineStart(box.Text, iPos));
+        if (sSay == null) sSay = box.Text.Substring(HardLineStart(box.Text, iPos), HardLineEnd(box.Text, iPos) - HardLineStart(box.Text, iPos));
         Say(sSay.Trim().Length == 0 ? "Blank" : sSay.Trim('\f'));
-    }
-
-    private static int LineStart(string s, int iPos)
-    {
-        return iPos == 0 ? 0 : s.LastIndexOf('\n', iPos - 1) + 1;
-    }
-
-    private static int LineEnd(string s, int iPos)
-    {
-        int i = s.IndexOf('\n', iPos);
-        return i < 0 ? s.Length : i;
     }
 
     private static int LineNumber(string s, int iPos)
@@ -444,13 +433,6 @@ public partial class MdiFrame : Form
     }
 
     // The number of spaces and tabs that start the line at iStart.
-    private static int IndentWidth(string s, int iStart)
-    {
-        int i = iStart;
-        while (i < s.Length && (s[i] == ' ' || s[i] == '\t')) i++;
-        return i - iStart;
-    }
-
     // The chunk (run of non-blank characters) at or just before iPos; iStart == iEnd when none.
     private static void ChunkAt(string s, int iPos, out int iStart, out int iEnd)
     {
