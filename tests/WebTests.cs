@@ -83,9 +83,11 @@ public class WebTests : IDisposable
     public void DownloadUrlSavesTheFileAndIsFalseWhenNothingArrives()
     {
         var s = Run("print(web.DownloadUrl(url + 'file.bin', dir + 'sub/f.bin', 5, 5))\nprint(File.ReadAllText(dir + 'sub/f.bin'))\n"
-            + "print(web.DownloadUrl(url + 'missing', dir + 'sub/f.bin', 1, 1))");
-        Assert.Equal(url + "file.bin\n" + dir + "/sub/f.bin\ntrue\nfile body\n" + url + "missing\n" + dir + "/sub/f.bin\nfalse\n", s);
+            + "print(web.DownloadUrl(url + 'missing', dir + 'sub/f.bin', 1, 1))\nprint(web.DownloadUrl(url + 'file.bin', dir + 'sub/g.bin', 5, 5))");
+        Assert.Equal(url + "file.bin\n" + dir + "/sub/f.bin\ntrue\nfile body\n" + url + "missing\n" + dir + "/sub/f.bin\nfalse\n"
+            + url + "file.bin\n" + dir + "/sub/g.bin\ntrue\n", s);
         Assert.False(File.Exists(dir + "/sub/f.bin"));
+        Assert.Equal("file body", File.ReadAllText(dir + "/sub/g.bin"));
     }
 
     [Fact]

@@ -40,7 +40,8 @@ namespace WatiN.Core
 		}
 
 		// A response sent as an attachment or that is not text raises the file download dialog, which the
-		// first handler that takes it handles; anything else becomes the page shown.
+		// most recently added handler that takes it handles (one left from a failed download is passed
+		// over by the newer one); anything else becomes the page shown.
 		internal void Navigate(HttpRequestMessage request)
 		{
 			Log.Add(request.Method + " " + request.RequestUri + (request.Content == null ? "" : " " + request.Content.ReadAsStringAsync().Result));
@@ -52,7 +53,7 @@ namespace WatiN.Core
 			var type = r.Content.Headers.ContentType?.MediaType ?? "text/html";
 			if (r.IsSuccessStatusCode && (r.Content.Headers.ContentDisposition?.DispositionType == "attachment" || !type.StartsWith("text/")))
 			{
-				if (!handlers.Any(h => h.HandleDialog(r))) r.Dispose();
+				if (!Enumerable.Reverse(handlers).Any(h => h.HandleDialog(r))) r.Dispose();
 				return;
 			}
 			Url = r.RequestMessage.RequestUri.ToString();
