@@ -173,6 +173,7 @@ public class EditorMiscTests
         using (var ed = new EditorHarness())
         {
             Assert.Equal("Extra speech off", ed.Run("Extra Speech Toggle"));
+            Assert.Equal("No document", ed.Run("Word Wrap"));
             Assert.Equal("Extra speech on", ed.Run("Extra Speech Toggle"));
             Assert.Equal("Y", EdSharp.App.ReadOption("ExtraSpeech", ""));
             ed.Run("Word Wrap");

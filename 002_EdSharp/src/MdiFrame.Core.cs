@@ -67,11 +67,15 @@ public partial class MdiFrame : Form
         this.statusBar.Items[0].Text = sText;
     }
 
-    // Says a message (speech) and shows it in the status bar.
+    // Says a message (speech) and shows it in the status bar; while option ExtraSpeech is N (Extra
+    // Speech Toggle), only shows it.
     public void AddMessage(string sText)
     {
-        SpokenMessages.Add(sText);
-        Brinotia.Acc.Say(sText);
+        if (App.ReadOption("ExtraSpeech", "Y") == "Y")
+        {
+            SpokenMessages.Add(sText);
+            Brinotia.Acc.Say(sText);
+        }
         ShowStatus(sText);
     }
 
