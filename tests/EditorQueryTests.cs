@@ -60,6 +60,14 @@ public class EditorQueryTests
             Assert.Equal(sFile, ed.Run("Path"));
             ed.NewDocument("y");
             Assert.Equal("2 windows: a.txt, Untitled", ed.Run("Windows Open"));
+            // A file keeps the encoding it was read in (byte-order mark), and Save writes it back so.
+            var sWide = Path.Combine(ed.Dir, "u16.txt");
+            File.WriteAllText(sWide, "caf\u00e9\r\n", System.Text.Encoding.Unicode);
+            ed.Frame.OpenFile(sWide);
+            Assert.Equal("Not modified, UTF-16", ed.Run("Status"));
+            var bytes = File.ReadAllBytes(sWide);
+            ed.Run("Save");
+            Assert.Equal(bytes, File.ReadAllBytes(sWide));
         }
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 
 namespace EdSharp
@@ -199,7 +200,15 @@ public partial class MdiFrame : Form
     {
         sPath = Path.GetFullPath(sPath);
         var doc = FindDocument(sPath);
-        if (doc == null) doc = NewDocument(File.ReadAllText(sPath), sPath);
+        if (doc == null)
+        {
+            // The encoding is found from the byte-order mark, as File.ReadAllText does (UTF-8 without one).
+            using (var reader = new StreamReader(sPath, new UTF8Encoding(false), true))
+            {
+                doc = NewDocument(reader.ReadToEnd(), sPath);
+                doc.FileEncoding = reader.CurrentEncoding;
+            }
+        }
         else doc.Activate();
         App.AddToList("Recent", sPath, 20);
         return doc;
@@ -247,6 +256,8 @@ public class DocumentWindow : Form
 {
     public readonly RichTextBox Box = new RichTextBox();
     public string FilePath;
+    // The encoding its file was read in, which Save writes; UTF-8 for a new window.
+    public Encoding FileEncoding = new UTF8Encoding(false);
 
     public DocumentWindow(string sText, string sPath)
     {
@@ -284,7 +295,7 @@ public class DocumentWindow : Form
 
     public void Save(string sPath)
     {
-        File.WriteAllText(sPath, Box.Text.Replace("\n", "\r\n"));
+        File.WriteAllText(sPath, Box.Text.Replace("\n", "\r\n"), FileEncoding);
         SetPath(sPath);
         Modified = false;
     }

@@ -53,7 +53,7 @@ public partial class MdiFrame : Form
             var sText = SelectionOrDocument();
             Say(sText.Length + " characters, " + Regex.Matches(sText, @"\S+").Count + " words, " + (sText.Length == 0 ? 0 : sText.TrimEnd('\n').Split('\n').Length) + " lines");
         };
-        commands[this.menuQueryStatus] = () => Say((ActiveDoc.Modified ? "Modified" : "Not modified") + ", UTF-8");
+        commands[this.menuQueryStatus] = () => Say((ActiveDoc.Modified ? "Modified" : "Not modified") + ", " + ActiveDoc.FileEncoding.WebName.ToUpper());
         commands[this.menuQueryCompiler] = () => Say("Compiler " + App.ReadData("Compiler", "Default") + ", folder " + Directory.GetCurrentDirectory());
         commands[this.menuQuerySelected] = () => Say(ActiveBox.SelectionLength == 0 ? "No selection" : ActiveBox.SelectedText);
         commands[this.menuQueryChunk] = () =>
