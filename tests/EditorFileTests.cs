@@ -245,7 +245,7 @@ public class EditorFileTests
             Assert.Contains("<pre>one\r\ntwo</pre>", File.ReadAllText(Path.Combine(ed.Dir, "a.htm")));
             Assert.Equal("Exported a.rtf", Run(ed, "Export Format", Pick("Rich Text"), Type(Path.Combine(ed.Dir, "a.rtf"))));
             Assert.StartsWith("{\\rtf", File.ReadAllText(Path.Combine(ed.Dir, "a.rtf")));
-            Assert.Equal("Renamed c.txt", Run(ed, "Rename", Type(c)));
+            Assert.Equal("Renamed c.txt", Run(ed, "Rename", Type("c.txt")));
             Assert.False(File.Exists(a));
             Assert.Equal(c, ed.Frame.ActiveDoc.FilePath);
             // A failing command's exception is said, though Rename is silent.
@@ -294,10 +294,15 @@ public class EditorFileTests
             Assert.Equal("Closed First", Run(ed, "Close Window", Press("Yes"), Type(sFile)));
             Assert.Equal("1", File.ReadAllText(sFile));
             second.Activate();
+            Assert.Equal("Cancelled", Run(ed, "Close All but Current Window", Press("Cancel")));
+            Assert.Same(second, ed.Frame.ActiveDoc);
             Assert.Equal("Closed 1 other windows", Run(ed, "Close All but Current Window", Press("No")));
             Assert.Equal(new Form[] { second }, ed.Frame.MdiChildren);
             second.Modified = true;
             Assert.Equal("Cancelled", Run(ed, "Exit EdSharp", Press("Cancel")));
+            Assert.True(ed.Frame.Visible);
+            // A close of the frame by the user (close button, window manager) offers to save as Exit does.
+            Assert.Equal("Cancelled", DialogDriver.Run(() => { ed.Frame.Close(); return ed.Frame.StatusText; }, Press("Cancel")));
             Assert.True(ed.Frame.Visible);
             DialogDriver.Run(() => { ed.Item("Exit EdSharp").PerformClick(); return 0; }, Press("No"));
             Assert.Equal("Exit", ed.Frame.SpokenMessages.Last());

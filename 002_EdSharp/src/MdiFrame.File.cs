@@ -80,7 +80,7 @@ public partial class MdiFrame : Form
         commands[this.menuFileRename] = () =>
         {
             var doc = FiledDoc();
-            var sPath = doc == null ? null : PromptPath("Rename", Path.GetFileName(doc.FilePath));
+            var sPath = doc == null ? null : PromptPath("Rename", Path.GetFileName(doc.FilePath), Path.GetDirectoryName(doc.FilePath));
             if (sPath == null) return;
             File.Move(doc.FilePath, sPath);
             doc.SetPath(sPath);
@@ -131,8 +131,11 @@ public partial class MdiFrame : Form
         };
         commands[this.menuFileCloseAllButCurrentWindow] = () =>
         {
-            var others = this.MdiChildren.OfType<DocumentWindow>().Where(doc => doc != ActiveDoc).ToArray();
-            if (others.All(CloseDocument)) Say("Closed " + others.Length + " other windows");
+            var current = ActiveDoc;
+            var others = this.MdiChildren.OfType<DocumentWindow>().Where(doc => doc != current).ToArray();
+            bool bClosed = others.All(CloseDocument);
+            current.Activate();
+            if (bClosed) Say("Closed " + others.Length + " other windows");
         };
         commands[this.menuFileExit] = () =>
         {
@@ -144,8 +147,8 @@ public partial class MdiFrame : Form
         };
     }
 
-    // Prompts for a file name (relative to the current folder); its full path, or null when cancelled or empty.
-    private string PromptPath(string sTitle, string sValue)
+    // Prompts for a file name (relative to sFolder, else the current folder); its full path, or null when cancelled or empty.
+    private string PromptPath(string sTitle, string sValue, string sFolder = "")
     {
         var s = Lbc.DialogInput(sTitle, "File:", sValue);
         if (string.IsNullOrWhiteSpace(s))
@@ -153,7 +156,7 @@ public partial class MdiFrame : Form
             Say("Cancelled");
             return null;
         }
-        return Path.GetFullPath(s.Trim());
+        return Path.GetFullPath(Path.Combine(sFolder, s.Trim()));
     }
 
     // sPath when that file exists; otherwise says so and gives null.
@@ -211,6 +214,14 @@ public partial class MdiFrame : Form
         App.AddToList("Recent", sPath, 20);
         Say("Saved " + doc.Text);
         return true;
+    }
+
+    // A close of the frame by the user (its close button, the window manager's Alt+F4) offers to save
+    // each modified window as Exit does; a Cancel keeps the editor open.
+    protected override void OnFormClosing(FormClosingEventArgs e)
+    {
+        if (e.CloseReason == CloseReason.UserClosing && !this.MdiChildren.OfType<DocumentWindow>().ToArray().All(CloseDocument)) e.Cancel = true;
+        base.OnFormClosing(e);
     }
 
     // Closes doc, first offering to save its changes; false when that was cancelled.
