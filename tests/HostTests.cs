@@ -26,12 +26,13 @@ public class HostTests : IDisposable
     [Fact]
     public void StatementsPrintTheirValueOrTheirError()
     {
-        string s = Run("1+2\nvar s = \"ab\"; s.toUpperCase()\nnosuch\nvar y = 1\noutput(wrap(syntax(\"Int32 Length\")))\nquit\n");
+        string s = Run("1+2\nvar s = \"ab\"; s.toUpperCase()\nnosuch\nvar y = 1\noutput(wrap(syntax(\"Int32 Length\")))\nvar n = 0\nvar m = ++n\nn\nquit\n");
         Assert.StartsWith("Interactive JScript\n\nEnter help for options\n", s);
         Assert.Contains(">3\n", s);
         Assert.Contains(">AB\n", s);
         Assert.Contains(">nosuch is not defined\n", s);
         Assert.Contains(">\n\n>Int32 = Length\n", s);
+        Assert.Contains(">\n\n>1\n", s);
     }
 
     [Fact]
@@ -96,7 +97,8 @@ public class HostTests : IDisposable
     [Fact]
     public void NetAndDirListEveryKindUnderItsHeading()
     {
-        string s = Run("pause off\nnet System.IO.File\ndir \"abc\"\nquit\n");
+        string s = Run("dir nosuch\npause off\nnet System.IO.File\ndir \"abc\"\nquit\n");
+        Assert.Contains("Enter help for options\n\n>nosuch is not defined\n", s);
         Assert.Contains(">constructors\n\n\n\n\n\nevents\n\n\n\n\n\nfields\n\n\n\n\n\nmethods\n\nIO.StreamReader = OpenText(String)\n", s);
         Assert.Contains("String = ReadAllText(String)\n", s);
         Assert.Contains(">constructors\n\nString(Char[])\n", s);
@@ -129,9 +131,10 @@ public class HostTests : IDisposable
     [Fact]
     public void ComObjectsAndLibListTheTypeLibrary()
     {
-        string s = Run("pause off\nvar f = new Form()\ncom f Text\nobjects f zzz\nlib f FormBorderStyle\nquit\n");
+        string s = Run("pause off\nvar f = new Form()\ncom f Text\ncom f PreProcessControlMessage\nobjects f zzz\nlib f FormBorderStyle\nquit\n");
         Assert.Contains(">Form\nString = Text\n", s);
         Assert.Contains("Void = TextChanged(Variant sender, EventArgs e)\n", s);
+        Assert.Contains("= PreProcessControlMessage(ByRef Message msg)\n", s);
         Assert.Contains("\nButton\n", s);
         Assert.Contains("\nForm\nFormBorderStyle = FormBorderStyle\n", s);
         Assert.Contains("\n\nFormBorderStyle\n\n", s);

@@ -75,10 +75,14 @@ return("STAThreadAttribute()\r\n" +
 "} // if\r\n" +
 "\r\n" +
 "var oRest;\r\n" +
+"if (/^(constructors|events|fields|methods|properties|net|dir)$/.test(sCommand)) {\r\n" +
 "try {\r\n" +
 "oRest = eval(sRest, \"unsafe\");\r\n" +
 "} \r\n" +
 "catch (ex) {\r\n" +
+"output(ex.description);\r\n" +
+"continue;\r\n" +
+"}\r\n" +
 "}\r\n" +
 "\r\n" +
 "switch (sCommand) {\r\n" +
@@ -148,8 +152,12 @@ return("STAThreadAttribute()\r\n" +
 "output(ex.Message);\r\n" +
 "}\r\n" +
 "\r\n" +
-"output(process.StandardError.ReadToEnd());\r\n" +
-"output(process.StandardOutput.ReadToEnd());\r\n" +
+"var errorReader = process.StandardError.ReadToEndAsync();\r\n" +
+"var sText = process.StandardOutput.ReadToEnd();\r\n" +
+"output(errorReader.Result);\r\n" +
+"output(sText);\r\n" +
+"process.WaitForExit();\r\n" +
+"process.Dispose();\r\n" +
 "break;\r\n" +
 "case \"exit\" :\r\n" +
 "bQuit = true;\r\n" +
@@ -171,6 +179,7 @@ return("STAThreadAttribute()\r\n" +
 "output(sHistory);\r\n" +
 "break;\r\n" +
 "}\r\n" +
+"break;\r\n" +
 "case \"eval\" :\r\n" +
 "switch (sRest) {\r\n" +
 "case \"clipboard\" :\r\n" +
@@ -319,6 +328,7 @@ return("STAThreadAttribute()\r\n" +
 "break;\r\n" +
 "case \"quit\" :\r\n" +
 "bQuit = true;\r\n" +
+"break;\r\n" +
 "case \"cmd\" :\r\n" +
 "var sCommand = \"cmd.exe /c \" + sRest;\r\n" +
 "try {\r\n" +
@@ -329,7 +339,7 @@ return("STAThreadAttribute()\r\n" +
 "}\r\n" +
 "break;\r\n" +
 "case \"events\" :\r\n" +
-"events(sRest);\r\n" +
+"events(oRest);\r\n" +
 "break;\r\n" +
 "case \"constructors\" :\r\n" +
 "constructors(oRest);\r\n" +

@@ -173,9 +173,8 @@ public partial class Program
 		{
 			sText += "Fixed size array of ";
 		}
-		// Only the array and vector bits are cleared; a ByRef bit stays in vtBase, and getTypeName
-		// then returns null for the combined value, so nothing is appended after "ByRef ".
-		int vtBase = vt & ~(vtArray | vtVector);
+		// The array, vector and ByRef bits are cleared, leaving the element type for getTypeName.
+		int vtBase = vt & ~(vtArray | vtVector | vtByRef);
 		// A base of zero means no element type is flagged, so the name is read from info.TypeInfo
 		// instead. A missing or failing TypeInfo falls back to a fixed label.
 		if (vtBase != 0)
@@ -198,7 +197,7 @@ public partial class Program
 
 	public static string GetVarTypeNameScript()
 	{
-		return "static function getVarType(vtInfo) {\r\nvar sText = \"\";\r\nvar vt = vtInfo.VarType;\r\nif (vt & VT_BYREF) sText += \"ByRef \";\r\nif (vt & VT_ARRAY) {\r\nsText += \"Array of \";\r\n}\r\nelse if (vt &VT_VECTOR) {\r\nsText += \"Fixed size array of \";\r\n}\r\n//output(\"vt \" +  vt);\r\nvar vtBase = vt & ~(VT_ARRAY | VT_VECTOR);\r\n//output(\"vtBase \" + vtBase);\r\nif (vtBase) {\r\n//output(\"variant \" + typeof(vtInfo.TypedVariant));\r\n//output(\"type \" + vtInfo.TypedVariant.GetType());\r\n//sText = sText + typeof(vtInfo.TypedVariant);\r\nsText += getTypeName(vt);\r\n}\r\nelse {\r\ntry {\r\nsText += vtInfo.TypeInfo.Name;\r\n}\r\ncatch (x) {\r\nsText += \"Unregistered External Type\";\r\n}\r\n}\r\nreturn sText;\r\n}";
+		return "static function getVarType(vtInfo) {\r\nvar sText = \"\";\r\nvar vt = vtInfo.VarType;\r\nif (vt & VT_BYREF) sText += \"ByRef \";\r\nif (vt & VT_ARRAY) {\r\nsText += \"Array of \";\r\n}\r\nelse if (vt &VT_VECTOR) {\r\nsText += \"Fixed size array of \";\r\n}\r\n//output(\"vt \" +  vt);\r\nvar vtBase = vt & ~(VT_ARRAY | VT_VECTOR | VT_BYREF);\r\n//output(\"vtBase \" + vtBase);\r\nif (vtBase) {\r\n//output(\"variant \" + typeof(vtInfo.TypedVariant));\r\n//output(\"type \" + vtInfo.TypedVariant.GetType());\r\n//sText = sText + typeof(vtInfo.TypedVariant);\r\nsText += getTypeName(vtBase);\r\n}\r\nelse {\r\ntry {\r\nsText += vtInfo.TypeInfo.Name;\r\n}\r\ncatch (x) {\r\nsText += \"Unregistered External Type\";\r\n}\r\n}\r\nreturn sText;\r\n}";
 	}
 
 }

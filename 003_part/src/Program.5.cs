@@ -39,9 +39,9 @@ public partial class Program : INeedEngine
 	public static string InputScript() { return "static function input() {\r\nvar sReturn = Console.ReadLine();\r\nvar sText = sPrompt.concat(sReturn);\r\nif (bLog) File.AppendAllText(sLog, sText + \"\\r\\n\");\r\nsHistory += sText + \"\\r\\n\";\r\nreturn sReturn;\r\n}"; }
 	/// <summary>
 	/// Values whose ToString throws are dropped silently. Log and history receive the whole text
-	/// once, and only then is it split into pages sized by Math.min(20, line count). Each page has
-	/// lines that are just "undefined" blanked, is spoken before being printed, and pauses only
-	/// when bPauseOutput is set and more lines remain.
+	/// once, and only then is it split into pages of up to 20 lines, the last holding what remains.
+	/// Each page has lines that are just "undefined" blanked, is spoken before being printed, and
+	/// pauses only when bPauseOutput is set and more lines remain.
 	/// </summary>
-	public static string OutputScript() { return "static function output(sText) {\r\ntry {\r\nsText = sText.ToString();\r\n}\r\ncatch (ex) {\r\nreturn;\r\n}\r\nsText = sText.replace(\"Microsoft.JScript.Completion\", \"\");\r\nif (bLog) File.AppendAllText(sLog, sText + \"\\r\\n\");\r\nsHistory += sText + \"\\n\";\r\nvar aLines = sText.split(\"\\n\");\r\nvar iCount = aLines.length;\r\nvar iStart = 0;\r\nvar iLine = iStart;\r\nwhile (iLine < iCount) {\r\nsText = \"\";\r\nwhile ((iLine - iStart) < Math.min(20, iCount)) {\r\nsText += aLines[iLine] + \"\\r\\n\";\r\niLine++;\r\n}\r\nsText = Regex.Replace(sText, \"^undefined\\r*$\", \"\", RegexOptions.Multiline);\r\n//sText = sText.Replace(\"\\r\\nundefined\\r\\n\", \"\\r\\n\");\r\nweSay(sText);\r\nConsole.WriteLine(sText);\r\niStart = iLine;\r\nif (bPauseOutput && (iLine < iCount - 1)) pause();\r\n}\r\n\r\n}"; }
+	public static string OutputScript() { return "static function output(sText) {\r\ntry {\r\nsText = sText.ToString();\r\n}\r\ncatch (ex) {\r\nreturn;\r\n}\r\nsText = sText.replace(\"Microsoft.JScript.Completion\", \"\");\r\nif (bLog) File.AppendAllText(sLog, sText + \"\\r\\n\");\r\nsHistory += sText + \"\\n\";\r\nvar aLines = sText.split(\"\\n\");\r\nvar iCount = aLines.length;\r\nvar iStart = 0;\r\nvar iLine = iStart;\r\nwhile (iLine < iCount) {\r\nsText = \"\";\r\nwhile ((iLine - iStart) < Math.min(20, iCount - iStart)) {\r\nsText += aLines[iLine] + \"\\r\\n\";\r\niLine++;\r\n}\r\nsText = Regex.Replace(sText, \"^undefined\\r*$\", \"\", RegexOptions.Multiline);\r\n//sText = sText.Replace(\"\\r\\nundefined\\r\\n\", \"\\r\\n\");\r\nweSay(sText);\r\nConsole.WriteLine(sText);\r\niStart = iLine;\r\nif (bPauseOutput && (iLine < iCount - 1)) pause();\r\n}\r\n\r\n}"; }
 }

@@ -109,16 +109,21 @@ public partial class Program
                         sParam2 = aInput[i];
                 }
             }
-            // The argument text is evaluated before dispatch so type-listing commands such as net,
-            // dir and methods receive an object. Errors are ignored because for most commands the
-            // argument is plain text, not script. When evaluation throws, oRest keeps whatever it
-            // held before.
-            try
+            // The argument text is evaluated before dispatch only for the type-listing commands
+            // (net, dir, methods and the like), so they receive an object; for the other commands
+            // the argument is plain text, and any other line is evaluated once, whole, below. When
+            // evaluation throws, its error is shown and the command is skipped.
+            if ( Regex.IsMatch( sCommand, "^(constructors|events|fields|methods|properties|net|dir)$" ) )
             {
-                oRest = Eval.JScriptEvaluate( sRest, engine );
-            }
-            catch ( Exception )
-            {
+                try
+                {
+                    oRest = Eval.JScriptEvaluate( sRest, engine );
+                }
+                catch ( Exception err )
+                {
+                    output( err.Message );
+                    continue;
+                }
             }
 
             // check for special user commands
@@ -197,6 +202,7 @@ public partial class Program
                     // Error text is printed before normal output, not interleaved with it.
                     output( errorReader.Result );
                     output( sText );
+                    process.Dispose();
                     break;
                 case "exit":
                     InteractiveConsoleScope.bQuit = true;
