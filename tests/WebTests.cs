@@ -83,7 +83,7 @@ public class WebTests : IDisposable
     public void DownloadUrlSavesTheFileAndIsFalseWhenNothingArrives()
     {
         var s = Run("print(web.DownloadUrl(url + 'file.bin', dir + 'sub/f.bin', 5, 5))\nprint(File.ReadAllText(dir + 'sub/f.bin'))\n"
-            + "print(web.DownloadUrl(url + 'missing', dir + 'sub/f.bin', 1, 1))\nprint(web.DownloadUrl(url + 'file.bin', dir + 'sub/g.bin', 5, 5))");
+            + "print(web.DownloadUrl(url + 'missing', dir + 'sub/f.bin', 1, 1))\nweb.GoTo(url + 'file.bin')\nprint(web.DownloadUrl(url + 'file.bin', dir + 'sub/g.bin', 5, 5))");
         Assert.Equal(url + "file.bin\n" + dir + "/sub/f.bin\ntrue\nfile body\n" + url + "missing\n" + dir + "/sub/f.bin\nfalse\n"
             + url + "file.bin\n" + dir + "/sub/g.bin\ntrue\n", s);
         Assert.False(File.Exists(dir + "/sub/f.bin"));
@@ -93,9 +93,10 @@ public class WebTests : IDisposable
     [Fact]
     public void DownloadLinkClicksTheLinkAndIsFalseWithoutIt()
     {
-        Assert.Equal("true\nControl not found!\nfalse\n", Run("print(web.DownloadLink('file.bin', dir + 'f.bin', 5, 5))\nprint(web.DownloadLink(url + 'none.bin', dir + 'g.bin', 1, 1))"));
+        Assert.Equal("true\nControl not found!\nfalse\n", Run("print(web.DownloadLink('file.bin', dir + 'f.bin', 5, 5))\nprint(web.DownloadLink(url + 'none.bin', dir + 'g.bin', 1, 1))\nweb.GoTo(url + 'file.bin')"));
         Assert.Equal("GET /file.bin", Last);
         Assert.Equal("file body", File.ReadAllText(dir + "/f.bin"));
+        Assert.False(File.Exists(dir + "/g.bin"));
     }
 
     [Fact]

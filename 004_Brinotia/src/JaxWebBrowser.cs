@@ -67,18 +67,23 @@ namespace Brinotia
 	
 			var oDownloadHandler = new FileDownloadHandler(oFileInfo.FullName);
 			this.AddDialogHandler(oDownloadHandler);
-			this.GoTo(Microsoft.JScript.Convert.ToString(sUrl, true));
-			// The dialog wait comes before the download wait because the handler must first accept
-			// the save dialog raised by GoTo.
-			oDownloadHandler.WaitUntilFileDownloadDialogIsHandled(Convert.ToInt32(iDialogWait));
-			oDownloadHandler.WaitUntilDownloadCompleted(Convert.ToInt32(iDownloadWait));
+			try {
+				this.GoTo(Microsoft.JScript.Convert.ToString(sUrl, true));
+				// The dialog wait comes before the download wait because the handler must first accept
+				// the save dialog raised by GoTo.
+				oDownloadHandler.WaitUntilFileDownloadDialogIsHandled(Convert.ToInt32(iDialogWait));
+				oDownloadHandler.WaitUntilDownloadCompleted(Convert.ToInt32(iDownloadWait));
+			} finally {
+				// The handler serves this download only; left registered, it would take a later one.
+				this.RemoveDialogHandler(oDownloadHandler);
+			}
 			// The result is only whether the file exists afterwards; a partial or wrong file still
 			// returns true.
 			return File.Exists(Microsoft.JScript.Convert.ToString(sFile, true));
 		}
 
 		public static string DownloadUrl_ScriptCode() {
-			return "function DownloadUrl(sUrl, sFile, iDialogWait, iDownloadWait):Boolean {\r\nif (!sUrl) var sUrl = ''\r\nif (!sFile) var sFile = ''\r\nif (!iDialogWait) var iDialogWait = 30\r\nif (!iDownloadWait) var iDownloadWait = 200\r\n\r\nprint(sUrl)\r\nprint(sFile)\r\nvar oFileInfo = new FileInfo(sFile);\r\noFileInfo.Directory.Create()\r\noFileInfo.Delete()\r\n\r\nvar oDownloadHandler = new FileDownloadHandler(oFileInfo.FullName)\r\nthis.AddDialogHandler(oDownloadHandler)\r\nthis.GoTo(sUrl)\r\noDownloadHandler.WaitUntilFileDownloadDialogIsHandled(iDialogWait)\r\noDownloadHandler.WaitUntilDownloadCompleted(iDownloadWait)\r\nreturn File.Exists(sFile)\r\n}";
+			return "function DownloadUrl(sUrl, sFile, iDialogWait, iDownloadWait):Boolean {\r\nif (!sUrl) var sUrl = ''\r\nif (!sFile) var sFile = ''\r\nif (!iDialogWait) var iDialogWait = 30\r\nif (!iDownloadWait) var iDownloadWait = 200\r\n\r\nprint(sUrl)\r\nprint(sFile)\r\nvar oFileInfo = new FileInfo(sFile);\r\noFileInfo.Directory.Create()\r\noFileInfo.Delete()\r\n\r\nvar oDownloadHandler = new FileDownloadHandler(oFileInfo.FullName)\r\nthis.AddDialogHandler(oDownloadHandler)\r\ntry {\r\nthis.GoTo(sUrl)\r\noDownloadHandler.WaitUntilFileDownloadDialogIsHandled(iDialogWait)\r\noDownloadHandler.WaitUntilDownloadCompleted(iDownloadWait)\r\n}\r\nfinally {\r\nthis.RemoveDialogHandler(oDownloadHandler)\r\n}\r\nreturn File.Exists(sFile)\r\n}";
 		}
 
 		/// <summary>
@@ -98,16 +103,20 @@ namespace Brinotia
 	
 			var oDownloadHandler = new FileDownloadHandler(oFileInfo.FullName);
 			this.AddDialogHandler(oDownloadHandler);
-			// Clicking the link instead of calling GoTo runs its onclick handler and keeps any
-			// cookies it sets.
-			ClickLinkByUrl(sUrl);
-			oDownloadHandler.WaitUntilFileDownloadDialogIsHandled(Convert.ToInt32(iDialogWait));
-			oDownloadHandler.WaitUntilDownloadCompleted(Convert.ToInt32(iDownloadWait));
+			try {
+				// Clicking the link instead of calling GoTo runs its onclick handler and keeps any
+				// cookies it sets.
+				ClickLinkByUrl(sUrl);
+				oDownloadHandler.WaitUntilFileDownloadDialogIsHandled(Convert.ToInt32(iDialogWait));
+				oDownloadHandler.WaitUntilDownloadCompleted(Convert.ToInt32(iDownloadWait));
+			} finally {
+				this.RemoveDialogHandler(oDownloadHandler);
+			}
 			return File.Exists(Microsoft.JScript.Convert.ToString(sFile, true));
 		}
 
 		public static string DownloadLink_ScriptCode() {
-			return "function DownloadLink(sUrl, sFile, iDialogWait, iDownloadWait):Boolean {\r\nif (!sUrl) var sUrl = ''\r\nif (!sFile) var sFile = ''\r\nif (!iDialogWait) var iDialogWait = 30\r\nif (!iDownloadWait) var iDownloadWait = 200\r\n\r\nvar oFileInfo = new FileInfo(sFile)\r\noFileInfo.Directory.Create()\r\noFileInfo.Delete()\r\n\r\nvar oDownloadHandler = new FileDownloadHandler(oFileInfo.FullName)\r\nthis.AddDialogHandler(oDownloadHandler)\r\nClickLinkByUrl(sUrl)\r\noDownloadHandler.WaitUntilFileDownloadDialogIsHandled(iDialogWait)\r\noDownloadHandler.WaitUntilDownloadCompleted(iDownloadWait)\r\nreturn File.Exists(sFile)\r\n}";
+			return "function DownloadLink(sUrl, sFile, iDialogWait, iDownloadWait):Boolean {\r\nif (!sUrl) var sUrl = ''\r\nif (!sFile) var sFile = ''\r\nif (!iDialogWait) var iDialogWait = 30\r\nif (!iDownloadWait) var iDownloadWait = 200\r\n\r\nvar oFileInfo = new FileInfo(sFile)\r\noFileInfo.Directory.Create()\r\noFileInfo.Delete()\r\n\r\nvar oDownloadHandler = new FileDownloadHandler(oFileInfo.FullName)\r\nthis.AddDialogHandler(oDownloadHandler)\r\ntry {\r\nClickLinkByUrl(sUrl)\r\noDownloadHandler.WaitUntilFileDownloadDialogIsHandled(iDialogWait)\r\noDownloadHandler.WaitUntilDownloadCompleted(iDownloadWait)\r\n}\r\nfinally {\r\nthis.RemoveDialogHandler(oDownloadHandler)\r\n}\r\nreturn File.Exists(sFile)\r\n}";
 		}
 
 		public virtual Object ClickLinkByUrl(Object sUrl) {

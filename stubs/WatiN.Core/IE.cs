@@ -23,6 +23,7 @@ namespace WatiN.Core
 		public void GoTo(string url) { Navigate(new HttpRequestMessage(HttpMethod.Get, Resolve(url))); }
 		internal Uri Resolve(string url) { return new Uri(new Uri(Url), url); }
 		public void AddDialogHandler(IDialogHandler handler) { handlers.Add(handler); }
+		public void RemoveDialogHandler(IDialogHandler handler) { handlers.Remove(handler); }
 
 		public TextField TextField(Constraint c) { return Find<TextField>(c, (tag, type) => tag == "textarea" || tag == "input" && !"checkbox radio submit button reset image file".Split().Contains(type)); }
 		public Button Button(Constraint c) { return Find<Button>(c, (tag, type) => tag == "button" || tag == "input" && "submit button reset image".Split().Contains(type)); }
