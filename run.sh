@@ -7,7 +7,7 @@ export MONO_IOMAP=all
 # stand-ins for Windows host programs (cmd.exe)
 export PATH="$here/stubs/cmd:$PATH"
 case "$1" in
-  jscript) shift; exec mono "$here/003_part/bin/Debug/InteractiveJScript.exe" "$@" ;;
-  editor) shift; exec mono "$here/002_EdSharp/bin/Debug/EdSharp.exe" "$@" ;;
+  jscript) shift; exec mono "$here/InteractiveJScript/bin/Debug/InteractiveJScript.exe" "$@" ;;
+  editor) shift; exec mono "$here/EdSharp/bin/Debug/EdSharp.exe" "$@" ;;
   *) echo "usage: bash run.sh jscript [codefile] | editor [file ...]" >&2; exit 2 ;;
 esac

@@ -1,4 +1,4 @@
-// A code file for Interactive JScript (bash run.sh jscript 003_part/examples/dialog.js): builds a
+// A code file for Interactive JScript (bash run.sh jscript InteractiveJScript/examples/dialog.js): builds a
 // dialog with LbcForm, shows it, and prints what the user entered.
 var dlg = new LbcForm("Example", null, null)
 var txtName = dlg.AddInputBox("Name", "")
