@@ -16,7 +16,6 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 	/// </summary>
 	public virtual System.Windows.Forms.ListBox AddListBox(object aItems, object bSort, object iIndex)
 	{
-		System.Windows.Forms.ListBox result = null;
 		// Add a listbox
 		
 		if (!Microsoft.JScript.Convert.ToBoolean(aItems, true)) {
@@ -47,15 +46,15 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 			lst = (System.Windows.Forms.ListBox)Microsoft.JScript.LateBinding.CallValue2(ListBoxClass, ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetDefaultThisObject(), new object[0], true, false, this.GetEngine());
 		}
 		object SelectionModeEnum = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("SelectionMode", 1);
-		Microsoft.JScript.LateBinding tempLateBinding1 = new Microsoft.JScript.LateBinding("One");
+		Microsoft.JScript.LateBinding oneGetter = new Microsoft.JScript.LateBinding("One");
 		if (Microsoft.JScript.Binding.IsMissing(SelectionModeEnum)) {
 			SelectionModeEnum = typeof(System.Windows.Forms.SelectionMode);
 		}
-		tempLateBinding1.obj = Microsoft.JScript.Convert.ToObject(SelectionModeEnum, this.GetEngine());
+		oneGetter.obj = Microsoft.JScript.Convert.ToObject(SelectionModeEnum, this.GetEngine());
 		// Single selection is required so that SelectedIndex and SelectedIndexChanged refer to one
 		// row.
-		lst.SelectionMode = (System.Windows.Forms.SelectionMode)Microsoft.JScript.Convert.CoerceT(tempLateBinding1.GetNonMissingValue(), typeof(System.Windows.Forms.SelectionMode), false);
-		Microsoft.JScript.Relational lessThan = new Microsoft.JScript.Relational(58);
+		lst.SelectionMode = (System.Windows.Forms.SelectionMode)Microsoft.JScript.Convert.CoerceT(oneGetter.GetNonMissingValue(), typeof(System.Windows.Forms.SelectionMode), false);
+		Microsoft.JScript.Relational lessThan = new Microsoft.JScript.Relational((int)Microsoft.JScript.JSToken.LessThan);
 		Microsoft.JScript.LateBinding lengthBinding = new Microsoft.JScript.LateBinding("length");
 		lengthBinding.obj = Microsoft.JScript.Convert.ToObject(aItems, this.GetEngine());
 		double i = 0;
@@ -65,19 +64,19 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 			// Items are read by numeric index from the script array and added in array order.
 			lst.Items.Add(Microsoft.JScript.LateBinding.CallValue(((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetDefaultThisObject(), aItems, new object[] {i}, false, true, this.GetEngine()));
 			object SupportClass = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("Support", 1);
-			Microsoft.JScript.LateBinding tempLateBinding2 = new Microsoft.JScript.LateBinding("SetItemData");
+			Microsoft.JScript.LateBinding setItemDataCall = new Microsoft.JScript.LateBinding("SetItemData");
 			if (Microsoft.JScript.Binding.IsMissing(SupportClass)) {
 				SupportClass = typeof(Microsoft.VisualBasic.Compatibility.VB6.Support);
 			}
-			tempLateBinding2.obj = Microsoft.JScript.Convert.ToObject(SupportClass, this.GetEngine());
+			setItemDataCall.obj = Microsoft.JScript.Convert.ToObject(SupportClass, this.GetEngine());
 			// Item data is set to the insertion index, e.g. the third element gets item data 2.
 			// This happens before sorting, so it keeps that value after Sorted reorders the rows.
-			tempLateBinding2.Call(new object[] {lst, i, i}, false, false, this.GetEngine());
+			setItemDataCall.Call(new object[] {lst, i, i}, false, false, this.GetEngine());
 			i = i + 1;
 		}
 		// Sorting is applied only after all items and their item data are in place.
 		lst.Sorted = Microsoft.JScript.Convert.ToBoolean(bSort, false);
-		Microsoft.JScript.Relational greaterOrEqual = new Microsoft.JScript.Relational(60);
+		Microsoft.JScript.Relational greaterOrEqual = new Microsoft.JScript.Relational((int)Microsoft.JScript.JSToken.GreaterThanEqual);
 		// The index is applied only when it is not negative and the list has items. An index at or
 		// beyond Count still reaches SelectedIndex unchanged.
 		if (greaterOrEqual.EvaluateRelational(iIndex, 0) >= 0 && lst.Items.Count != 0) {
@@ -90,27 +89,27 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 		// Script equality treats null and undefined as equal to DBNull here, so the label-derived
 		// name is used only when a current control exists.
 		if (!Microsoft.JScript.Equality.JScriptEquals(lbl, System.DBNull.Value)) {
-			Microsoft.JScript.LateBinding tempLateBinding3 = new Microsoft.JScript.LateBinding("AccessibleName");
-			tempLateBinding3.obj = Microsoft.JScript.Convert.ToObject(lbl, this.GetEngine());
-			lst.AccessibleName = Microsoft.JScript.Convert.ToString(tempLateBinding3.GetNonMissingValue(), true);
-			Microsoft.JScript.LateBinding tempLateBinding4 = new Microsoft.JScript.LateBinding("replace");
-			Microsoft.JScript.LateBinding tempLateBinding5 = new Microsoft.JScript.LateBinding("Name");
-			tempLateBinding5.obj = Microsoft.JScript.Convert.ToObject(lbl, this.GetEngine());
-			tempLateBinding4.obj = Microsoft.JScript.Convert.ToObject(tempLateBinding5.GetNonMissingValue(), this.GetEngine());
+			Microsoft.JScript.LateBinding accessibleNameGetter = new Microsoft.JScript.LateBinding("AccessibleName");
+			accessibleNameGetter.obj = Microsoft.JScript.Convert.ToObject(lbl, this.GetEngine());
+			lst.AccessibleName = Microsoft.JScript.Convert.ToString(accessibleNameGetter.GetNonMissingValue(), true);
+			Microsoft.JScript.LateBinding replaceCall = new Microsoft.JScript.LateBinding("replace");
+			Microsoft.JScript.LateBinding nameGetter = new Microsoft.JScript.LateBinding("Name");
+			nameGetter.obj = Microsoft.JScript.Convert.ToObject(lbl, this.GetEngine());
+			replaceCall.obj = Microsoft.JScript.Convert.ToObject(nameGetter.GetNonMissingValue(), this.GetEngine());
 			// Only the first "Label_" in the label's name is replaced, e.g. "Label_City" becomes
 			// "ListBox_City". A name without "Label_" is kept unchanged.
-			sName = tempLateBinding4.Call(new object[] {"Label_", "ListBox_"}, false, false, this.GetEngine());
+			sName = replaceCall.Call(new object[] {"Label_", "ListBox_"}, false, false, this.GetEngine());
 		}
 		lst.Name = Microsoft.JScript.Convert.ToString(sName, true);
 		// The control is registered under its name, so a second control with the same name
 		// replaces the earlier entry.
 		this.Names[sName] = lst;
-		Microsoft.JScript.LateBinding tempLateBinding6 = new Microsoft.JScript.LateBinding("CreateDelegate");
-		object EventHandlerClass = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("Delegate", 1);
-		if (Microsoft.JScript.Binding.IsMissing(EventHandlerClass)) {
-			EventHandlerClass = typeof(System.Delegate);
+		Microsoft.JScript.LateBinding gotFocusDelegateCall = new Microsoft.JScript.LateBinding("CreateDelegate");
+		object DelegateClass = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("Delegate", 1);
+		if (Microsoft.JScript.Binding.IsMissing(DelegateClass)) {
+			DelegateClass = typeof(System.Delegate);
 		}
-		tempLateBinding6.obj = Microsoft.JScript.Convert.ToObject(EventHandlerClass, this.GetEngine());
+		gotFocusDelegateCall.obj = Microsoft.JScript.Convert.ToObject(DelegateClass, this.GetEngine());
 		object[] args = new object[3];
 		object handlerType = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("EventHandler", 1);
 		if (Microsoft.JScript.Binding.IsMissing(handlerType)) {
@@ -121,13 +120,13 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 		args[2] = "HandleGotFocus";
 		// The handler is bound by method name on this form, so a HandleGotFocus method with an
 		// EventHandler signature must exist on the form or delegate creation fails.
-		lst.GotFocus += (System.EventHandler)tempLateBinding6.Call(args, false, false, this.GetEngine());
-		Microsoft.JScript.LateBinding tempLateBinding7 = new Microsoft.JScript.LateBinding("CreateDelegate");
-		object EventHandlerClass3 = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("Delegate", 1);
-		if (Microsoft.JScript.Binding.IsMissing(EventHandlerClass3)) {
-			EventHandlerClass3 = typeof(System.Delegate);
+		lst.GotFocus += (System.EventHandler)gotFocusDelegateCall.Call(args, false, false, this.GetEngine());
+		Microsoft.JScript.LateBinding indexChangedDelegateCall = new Microsoft.JScript.LateBinding("CreateDelegate");
+		object DelegateClass2 = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("Delegate", 1);
+		if (Microsoft.JScript.Binding.IsMissing(DelegateClass2)) {
+			DelegateClass2 = typeof(System.Delegate);
 		}
-		tempLateBinding7.obj = Microsoft.JScript.Convert.ToObject(EventHandlerClass3, this.GetEngine());
+		indexChangedDelegateCall.obj = Microsoft.JScript.Convert.ToObject(DelegateClass2, this.GetEngine());
 		object[] args2 = new object[3];
 		object handlerType2 = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("EventHandler", 1);
 		if (Microsoft.JScript.Binding.IsMissing(handlerType2)) {
@@ -138,21 +137,21 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 		args2[2] = "HandleSelectedIndexChanged";
 		// Selection changes are routed to HandleSelectedIndexChanged by name, with the same
 		// signature requirement as above.
-		lst.SelectedIndexChanged += (System.EventHandler)tempLateBinding7.Call(args2, false, false, this.GetEngine());
+		lst.SelectedIndexChanged += (System.EventHandler)indexChangedDelegateCall.Call(args2, false, false, this.GetEngine());
 
 		// Controls.Add(lst)
-		Microsoft.JScript.LateBinding x = new Microsoft.JScript.LateBinding("Controls");
-		x.obj = Microsoft.JScript.Convert.ToObject(MainPanel, this.GetEngine());
-		Microsoft.JScript.LateBinding tempLateBinding8 = new Microsoft.JScript.LateBinding("Add");
-		Microsoft.JScript.LateBinding tempLateBinding9 = new Microsoft.JScript.LateBinding("Controls");
+		Microsoft.JScript.LateBinding bandList = new Microsoft.JScript.LateBinding("Controls");
+		bandList.obj = Microsoft.JScript.Convert.ToObject(MainPanel, this.GetEngine());
+		Microsoft.JScript.LateBinding addCall = new Microsoft.JScript.LateBinding("Add");
+		Microsoft.JScript.LateBinding bandControls = new Microsoft.JScript.LateBinding("Controls");
 		// MainPanel.Controls is called with the current band, so CurrentBand must return a key or
 		// index accepted by that collection.
-		tempLateBinding9.obj = Microsoft.JScript.Convert.ToObject(x.Call(new object[] {CurrentBand()}, false, false, this.GetEngine()), this.GetEngine());
-		tempLateBinding8.obj = Microsoft.JScript.Convert.ToObject(tempLateBinding9.GetNonMissingValue(), this.GetEngine());
+		bandControls.obj = Microsoft.JScript.Convert.ToObject(bandList.Call(new object[] {CurrentBand()}, false, false, this.GetEngine()), this.GetEngine());
+		addCall.obj = Microsoft.JScript.Convert.ToObject(bandControls.GetNonMissingValue(), this.GetEngine());
 		// The control is added last, after its name, selection and handlers are set, so the band
 		// never contains a partly configured control.
-		tempLateBinding8.Call(new object[] {lst}, false, false, this.GetEngine());
-		return (result = lst);
+		addCall.Call(new object[] {lst}, false, false, this.GetEngine());
+		return lst;
 	}
 	public static String AddListBoxSource()
 	{
@@ -166,7 +165,6 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 	/// </summary>
 	public virtual System.Windows.Forms.DateTimePicker AddDatePicker(object dtValue, object dtMinValue, object dtMaxValue)
 	{
-		System.Windows.Forms.DateTimePicker result = null;
 		
 		if (!Microsoft.JScript.Convert.ToBoolean(dtValue, true)) {
 			// Falsy arguments become DBNull so the truthiness checks below skip them.
@@ -199,37 +197,37 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 			// A MaxDate earlier than MinDate is rejected by the control.
 			dtp.MaxDate = (System.DateTime)Microsoft.JScript.Convert.Coerce2(dtMaxValue, System.TypeCode.DateTime, false);
 		}
-		Microsoft.JScript.LateBinding tempLateBinding1 = new Microsoft.JScript.LateBinding("Long");
+		Microsoft.JScript.LateBinding longGetter = new Microsoft.JScript.LateBinding("Long");
 		object DateTimePickerFormatEnum = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("DateTimePickerFormat", 1);
 		if (Microsoft.JScript.Binding.IsMissing(DateTimePickerFormatEnum)) {
 			DateTimePickerFormatEnum = typeof(System.Windows.Forms.DateTimePickerFormat);
 		}
-		tempLateBinding1.obj = Microsoft.JScript.Convert.ToObject(DateTimePickerFormatEnum, this.GetEngine());
-		dtp.Format = (System.Windows.Forms.DateTimePickerFormat)Microsoft.JScript.Convert.CoerceT(tempLateBinding1.GetNonMissingValue(), typeof(System.Windows.Forms.DateTimePickerFormat), false);
+		longGetter.obj = Microsoft.JScript.Convert.ToObject(DateTimePickerFormatEnum, this.GetEngine());
+		dtp.Format = (System.Windows.Forms.DateTimePickerFormat)Microsoft.JScript.Convert.CoerceT(longGetter.GetNonMissingValue(), typeof(System.Windows.Forms.DateTimePickerFormat), false);
 		dtp.ShowCheckBox = false;
 		// With ShowUpDown enabled the picker shows spin buttons instead of a drop-down calendar.
 		dtp.ShowUpDown = true;
 		object sName = "DatePicker_";
 		object lbl = CurrentControl();
 		if (!Microsoft.JScript.Equality.JScriptEquals(lbl, System.DBNull.Value)) {
-			Microsoft.JScript.LateBinding tempLateBinding3 = new Microsoft.JScript.LateBinding("AccessibleName");
-			tempLateBinding3.obj = Microsoft.JScript.Convert.ToObject(lbl, this.GetEngine());
-			dtp.AccessibleName = Microsoft.JScript.Convert.ToString(tempLateBinding3.GetNonMissingValue(), true);
-			Microsoft.JScript.LateBinding tempLateBinding4 = new Microsoft.JScript.LateBinding("replace");
-			Microsoft.JScript.LateBinding tempLateBinding5 = new Microsoft.JScript.LateBinding("Name");
-			tempLateBinding5.obj = Microsoft.JScript.Convert.ToObject(lbl, this.GetEngine());
-			tempLateBinding4.obj = Microsoft.JScript.Convert.ToObject(tempLateBinding5.GetNonMissingValue(), this.GetEngine());
+			Microsoft.JScript.LateBinding accessibleNameGetter = new Microsoft.JScript.LateBinding("AccessibleName");
+			accessibleNameGetter.obj = Microsoft.JScript.Convert.ToObject(lbl, this.GetEngine());
+			dtp.AccessibleName = Microsoft.JScript.Convert.ToString(accessibleNameGetter.GetNonMissingValue(), true);
+			Microsoft.JScript.LateBinding replaceCall = new Microsoft.JScript.LateBinding("replace");
+			Microsoft.JScript.LateBinding nameGetter = new Microsoft.JScript.LateBinding("Name");
+			nameGetter.obj = Microsoft.JScript.Convert.ToObject(lbl, this.GetEngine());
+			replaceCall.obj = Microsoft.JScript.Convert.ToObject(nameGetter.GetNonMissingValue(), this.GetEngine());
 			// The name is derived as in AddListBox, e.g. "Label_Start" becomes "DatePicker_Start".
-			sName = tempLateBinding4.Call(new object[] {"Label_", "DatePicker_"}, false, false, this.GetEngine());
+			sName = replaceCall.Call(new object[] {"Label_", "DatePicker_"}, false, false, this.GetEngine());
 		}
 		dtp.Name = Microsoft.JScript.Convert.ToString(sName, true);
 		this.Names[sName] = dtp;
-		Microsoft.JScript.LateBinding tempLateBinding6 = new Microsoft.JScript.LateBinding("CreateDelegate");
+		Microsoft.JScript.LateBinding gotFocusDelegateCall = new Microsoft.JScript.LateBinding("CreateDelegate");
 		object DelegateClass = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("Delegate", 1);
 		if (Microsoft.JScript.Binding.IsMissing(DelegateClass)) {
 			DelegateClass = typeof(System.Delegate);
 		}
-		tempLateBinding6.obj = Microsoft.JScript.Convert.ToObject(DelegateClass, this.GetEngine());
+		gotFocusDelegateCall.obj = Microsoft.JScript.Convert.ToObject(DelegateClass, this.GetEngine());
 		object[] args = new object[3];
 		object handlerType = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("EventHandler", 1);
 		if (Microsoft.JScript.Binding.IsMissing(handlerType)) {
@@ -239,17 +237,17 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 		args[1] = this;
 		args[2] = "HandleGotFocus";
 		// Only focus is hooked here. Value changes raise no form handler.
-		dtp.GotFocus += (System.EventHandler)tempLateBinding6.Call(args, false, false, this.GetEngine());
+		dtp.GotFocus += (System.EventHandler)gotFocusDelegateCall.Call(args, false, false, this.GetEngine());
 
 		// Controls.Add(dtp)
-		Microsoft.JScript.LateBinding x = new Microsoft.JScript.LateBinding("Controls");
-		x.obj = Microsoft.JScript.Convert.ToObject(MainPanel, this.GetEngine());
-		Microsoft.JScript.LateBinding tempLateBinding7 = new Microsoft.JScript.LateBinding("Add");
-		Microsoft.JScript.LateBinding tempLateBinding8 = new Microsoft.JScript.LateBinding("Controls");
-		tempLateBinding8.obj = Microsoft.JScript.Convert.ToObject(x.Call(new object[] {CurrentBand()}, false, false, this.GetEngine()), this.GetEngine());
-		tempLateBinding7.obj = Microsoft.JScript.Convert.ToObject(tempLateBinding8.GetNonMissingValue(), this.GetEngine());
-		tempLateBinding7.Call(new object[] {dtp}, false, false, this.GetEngine());
-		return (result = dtp);
+		Microsoft.JScript.LateBinding bandList = new Microsoft.JScript.LateBinding("Controls");
+		bandList.obj = Microsoft.JScript.Convert.ToObject(MainPanel, this.GetEngine());
+		Microsoft.JScript.LateBinding addCall = new Microsoft.JScript.LateBinding("Add");
+		Microsoft.JScript.LateBinding bandControls = new Microsoft.JScript.LateBinding("Controls");
+		bandControls.obj = Microsoft.JScript.Convert.ToObject(bandList.Call(new object[] {CurrentBand()}, false, false, this.GetEngine()), this.GetEngine());
+		addCall.obj = Microsoft.JScript.Convert.ToObject(bandControls.GetNonMissingValue(), this.GetEngine());
+		addCall.Call(new object[] {dtp}, false, false, this.GetEngine());
+		return dtp;
 	}
 	public static String AddDatePickerSource()
 	{
@@ -269,7 +267,6 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 	/// </summary>
 	public virtual System.Windows.Forms.TextBox AddTextBox(object sText)
 	{
-		System.Windows.Forms.TextBox result = null;
 		// Add a labeled TextBox
 		
 		if (!Microsoft.JScript.Convert.ToBoolean(sText, true)) {
@@ -285,33 +282,33 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 		else {
 			txt = (System.Windows.Forms.TextBox)Microsoft.JScript.LateBinding.CallValue2(TextBoxClass, ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetDefaultThisObject(), new object[0], true, false, this.GetEngine());
 		}
-		double x = txt.Width;
+		double width = txt.Width;
 		// Doubles the default width, e.g. a 100 px default becomes 200 px. The checked cast throws
 		// if the result does not fit in an int.
-		txt.Width = checked((int)Microsoft.JScript.Convert.CheckIfDoubleIsInteger(2 * x));
+		txt.Width = checked((int)Microsoft.JScript.Convert.CheckIfDoubleIsInteger(2 * width));
 		txt.Text = Microsoft.JScript.Convert.ToString(sText, true);
 		
 		object sName = "TextBox_";
 		object lbl = CurrentControl();
 		if (!Microsoft.JScript.Equality.JScriptEquals(lbl, System.DBNull.Value)) {
-			Microsoft.JScript.LateBinding tempLateBinding1 = new Microsoft.JScript.LateBinding("AccessibleName");
-			tempLateBinding1.obj = Microsoft.JScript.Convert.ToObject(lbl, this.GetEngine());
-			txt.AccessibleName = Microsoft.JScript.Convert.ToString(tempLateBinding1.GetNonMissingValue(), true);
-			Microsoft.JScript.LateBinding tempLateBinding2 = new Microsoft.JScript.LateBinding("replace");
-			Microsoft.JScript.LateBinding tempLateBinding3 = new Microsoft.JScript.LateBinding("Name");
-			tempLateBinding3.obj = Microsoft.JScript.Convert.ToObject(lbl, this.GetEngine());
-			tempLateBinding2.obj = Microsoft.JScript.Convert.ToObject(tempLateBinding3.GetNonMissingValue(), this.GetEngine());
+			Microsoft.JScript.LateBinding accessibleNameGetter = new Microsoft.JScript.LateBinding("AccessibleName");
+			accessibleNameGetter.obj = Microsoft.JScript.Convert.ToObject(lbl, this.GetEngine());
+			txt.AccessibleName = Microsoft.JScript.Convert.ToString(accessibleNameGetter.GetNonMissingValue(), true);
+			Microsoft.JScript.LateBinding replaceCall = new Microsoft.JScript.LateBinding("replace");
+			Microsoft.JScript.LateBinding nameGetter = new Microsoft.JScript.LateBinding("Name");
+			nameGetter.obj = Microsoft.JScript.Convert.ToObject(lbl, this.GetEngine());
+			replaceCall.obj = Microsoft.JScript.Convert.ToObject(nameGetter.GetNonMissingValue(), this.GetEngine());
 			// "Label_Password" becomes "TextBox_Password".
-			sName = tempLateBinding2.Call(new object[] {"Label_", "TextBox_"}, false, false, this.GetEngine());
+			sName = replaceCall.Call(new object[] {"Label_", "TextBox_"}, false, false, this.GetEngine());
 		}
 		txt.Name = Microsoft.JScript.Convert.ToString(sName, true);
 		this.Names[sName] = txt;
-		Microsoft.JScript.LateBinding tempLateBinding4 = new Microsoft.JScript.LateBinding("CreateDelegate");
-		object EventHandlerClass = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("Delegate", 1);
-		if (Microsoft.JScript.Binding.IsMissing(EventHandlerClass)) {
-			EventHandlerClass = typeof(System.Delegate);
+		Microsoft.JScript.LateBinding gotFocusDelegateCall = new Microsoft.JScript.LateBinding("CreateDelegate");
+		object DelegateClass = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("Delegate", 1);
+		if (Microsoft.JScript.Binding.IsMissing(DelegateClass)) {
+			DelegateClass = typeof(System.Delegate);
 		}
-		tempLateBinding4.obj = Microsoft.JScript.Convert.ToObject(EventHandlerClass, this.GetEngine());
+		gotFocusDelegateCall.obj = Microsoft.JScript.Convert.ToObject(DelegateClass, this.GetEngine());
 		object[] args = new object[3];
 		object handlerType = ((Microsoft.JScript.IActivationObject)this.GetEngine().ScriptObjectStackTop()).GetMemberValue("EventHandler", 1);
 		if (Microsoft.JScript.Binding.IsMissing(handlerType)) {
@@ -321,17 +318,17 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 		args[1] = this;
 		args[2] = "HandleGotFocus";
 		// Only focus is hooked. Text changes raise no form handler.
-		txt.GotFocus += (System.EventHandler)tempLateBinding4.Call(args, false, false, this.GetEngine());
+		txt.GotFocus += (System.EventHandler)gotFocusDelegateCall.Call(args, false, false, this.GetEngine());
 
 		// Controls.Add(txt)
-		Microsoft.JScript.LateBinding x2 = new Microsoft.JScript.LateBinding("Controls");
-		x2.obj = Microsoft.JScript.Convert.ToObject(MainPanel, this.GetEngine());
-		Microsoft.JScript.LateBinding tempLateBinding5 = new Microsoft.JScript.LateBinding("Add");
-		Microsoft.JScript.LateBinding tempLateBinding6 = new Microsoft.JScript.LateBinding("Controls");
-		tempLateBinding6.obj = Microsoft.JScript.Convert.ToObject(x2.Call(new object[] {CurrentBand()}, false, false, this.GetEngine()), this.GetEngine());
-		tempLateBinding5.obj = Microsoft.JScript.Convert.ToObject(tempLateBinding6.GetNonMissingValue(), this.GetEngine());
-		tempLateBinding5.Call(new object[] {txt}, false, false, this.GetEngine());
-		return (result = txt);
+		Microsoft.JScript.LateBinding bandList = new Microsoft.JScript.LateBinding("Controls");
+		bandList.obj = Microsoft.JScript.Convert.ToObject(MainPanel, this.GetEngine());
+		Microsoft.JScript.LateBinding addCall = new Microsoft.JScript.LateBinding("Add");
+		Microsoft.JScript.LateBinding bandControls = new Microsoft.JScript.LateBinding("Controls");
+		bandControls.obj = Microsoft.JScript.Convert.ToObject(bandList.Call(new object[] {CurrentBand()}, false, false, this.GetEngine()), this.GetEngine());
+		addCall.obj = Microsoft.JScript.Convert.ToObject(bandControls.GetNonMissingValue(), this.GetEngine());
+		addCall.Call(new object[] {txt}, false, false, this.GetEngine());
+		return txt;
 	}
 	public static String AddInputBoxSource()
 	{
@@ -345,15 +342,14 @@ public partial class LbcForm : System.Windows.Forms.Form, Microsoft.JScript.INee
 	/// </summary>
 	public virtual object MakeLabel(object sText)
 	{
-		object result = null;
 		object sCaption = MakeCaption(sText);
 		Microsoft.JScript.LateBinding indexOfBinding = new Microsoft.JScript.LateBinding("indexOf");
 		indexOfBinding.obj = Microsoft.JScript.Convert.ToObject(sCaption, this.GetEngine());
-		// Strict equality with -1 means only a caption without any colon gets one appended.
-		if (new Microsoft.JScript.Equality(53).EvaluateEquality(indexOfBinding.Call(new object[] {":"}, false, false, this.GetEngine()), (object)(-1))) {
-			sCaption = Microsoft.JScript.Plus.DoOp((object)Microsoft.JScript.Convert.ToString(sCaption, true), (object)":");
+		// Equality with -1 means only a caption without any colon gets one appended.
+		if (new Microsoft.JScript.Equality((int)Microsoft.JScript.JSToken.Equal).EvaluateEquality(indexOfBinding.Call(new object[] {":"}, false, false, this.GetEngine()), -1)) {
+			sCaption = Microsoft.JScript.Plus.DoOp(Microsoft.JScript.Convert.ToString(sCaption, true), ":");
 		}
-		return (result = sCaption);
+		return sCaption;
 	}
 	public static String AddLabelSource()
 	{

@@ -70,7 +70,7 @@ namespace Brinotia {
                 // script-level Directory member takes precedence. Only when it is missing does the
                 // code fall back to System.IO.Directory, the same binding the script text would
                 // get.
-                System.Object directory = ((Microsoft.JScript.IActivationObject)(System.Object)engine.ScriptObjectStackTop()).GetMemberValue("Directory", 1);
+                System.Object directory = ((Microsoft.JScript.IActivationObject)engine.ScriptObjectStackTop()).GetMemberValue("Directory", 1);
                 if (Microsoft.JScript.Binding.IsMissing(directory)) {
                     directory = typeof(System.IO.Directory);
                 }
@@ -91,7 +91,7 @@ namespace Brinotia {
                         // This repeats the same scope lookup as for Exists, because
                         // CreateDirectory must bind the way the script's Directory.CreateDirectory
                         // would.
-                        System.Object directoryType = ((Microsoft.JScript.IActivationObject)(System.Object)engine.ScriptObjectStackTop()).GetMemberValue("Directory", 1);
+                        System.Object directoryType = ((Microsoft.JScript.IActivationObject)engine.ScriptObjectStackTop()).GetMemberValue("Directory", 1);
                         if (Microsoft.JScript.Binding.IsMissing(directoryType)) {
                             directoryType = typeof(System.IO.Directory);
                         }
@@ -192,7 +192,7 @@ namespace Brinotia {
                 }
                 // Support resolves through script scope first, falling back to the VB6
                 // compatibility Support type that supplies GetItemData.
-                System.Object support = ((Microsoft.JScript.IActivationObject)(System.Object)engine.ScriptObjectStackTop()).GetMemberValue("Support", 1);
+                System.Object support = ((Microsoft.JScript.IActivationObject)engine.ScriptObjectStackTop()).GetMemberValue("Support", 1);
                 if (Microsoft.JScript.Binding.IsMissing(support)) {
                     support = typeof(Microsoft.VisualBasic.Compatibility.VB6.Support);
                 }
@@ -221,7 +221,7 @@ namespace Brinotia {
             if (Microsoft.JScript.StrictEquality.JScriptStrictEquals(senderName, "Button_OK")
                     && greaterThanOrEqual.EvaluateRelational(iIndex, 0) >= 0)
             {
-                System.Object support = ((Microsoft.JScript.IActivationObject)(System.Object)engine.ScriptObjectStackTop()).GetMemberValue("Support", 1);
+                System.Object support = ((Microsoft.JScript.IActivationObject)engine.ScriptObjectStackTop()).GetMemberValue("Support", 1);
                 if (Microsoft.JScript.Binding.IsMissing(support)) {
                     support = typeof(Microsoft.VisualBasic.Compatibility.VB6.Support);
                 }
@@ -292,7 +292,7 @@ namespace Brinotia {
                 if (lessThan.EvaluateRelational(iIndex, 0) < 0) {
                     return;
                 }
-                System.Object support = ((Microsoft.JScript.IActivationObject)(System.Object)engine.ScriptObjectStackTop()).GetMemberValue("Support", 1);
+                System.Object support = ((Microsoft.JScript.IActivationObject)engine.ScriptObjectStackTop()).GetMemberValue("Support", 1);
                 if (Microsoft.JScript.Binding.IsMissing(support)) {
                     support = typeof(Microsoft.VisualBasic.Compatibility.VB6.Support);
                 }
@@ -320,7 +320,7 @@ namespace Brinotia {
             // -1 stands in the result when no list item is selected.
             iData = -1;
             if (greaterThanOrEqual.EvaluateRelational(iIndex, 0) >= 0) {
-                System.Object support = ((Microsoft.JScript.IActivationObject)(System.Object)engine.ScriptObjectStackTop()).GetMemberValue("Support", 1);
+                System.Object support = ((Microsoft.JScript.IActivationObject)engine.ScriptObjectStackTop()).GetMemberValue("Support", 1);
                 if (Microsoft.JScript.Binding.IsMissing(support)) {
                     support = typeof(Microsoft.VisualBasic.Compatibility.VB6.Support);
                 }
@@ -407,7 +407,7 @@ namespace Brinotia {
                 if (lessThan.EvaluateRelational(iIndex, 0) < 0) {
                     return;
                 }
-                System.Object support = ((Microsoft.JScript.IActivationObject)(System.Object)engine.ScriptObjectStackTop()).GetMemberValue("Support", 1);
+                System.Object support = ((Microsoft.JScript.IActivationObject)engine.ScriptObjectStackTop()).GetMemberValue("Support", 1);
                 if (Microsoft.JScript.Binding.IsMissing(support)) {
                     support = typeof(Microsoft.VisualBasic.Compatibility.VB6.Support);
                 }
@@ -435,7 +435,7 @@ namespace Brinotia {
             // -1 marks that no list item is selected.
             iData = -1;
             if (greaterThanOrEqual.EvaluateRelational(iIndex, 0) >= 0) {
-                System.Object support = ((Microsoft.JScript.IActivationObject)(System.Object)engine.ScriptObjectStackTop()).GetMemberValue("Support", 1);
+                System.Object support = ((Microsoft.JScript.IActivationObject)engine.ScriptObjectStackTop()).GetMemberValue("Support", 1);
                 if (Microsoft.JScript.Binding.IsMissing(support)) {
                     support = typeof(Microsoft.VisualBasic.Compatibility.VB6.Support);
                 }
@@ -572,7 +572,7 @@ namespace Brinotia {
                     // local is copied into its slot before each eval and read back afterwards.
                     // Slot indices 0 to 6 must match the JSLocalField order pushed above.
                     // Reordering either side makes script code read or write the wrong variable.
-                    System.Object[] frameVars = ((Microsoft.JScript.StackFrame)(System.Object)engine.ScriptObjectStackTop()).localVars;
+                    System.Object[] frameVars = ((Microsoft.JScript.StackFrame)engine.ScriptObjectStackTop()).localVars;
                     frameVars[0] = oSender;
                     frameVars[1] = oArgs;
                     frameVars[2] = sEvent;
@@ -588,7 +588,7 @@ namespace Brinotia {
                     // The eval may have assigned to any of these names, so the C# copies are
                     // refreshed from the frame. Slot 1 is cast back to DoWorkEventArgs and throws
                     // if script code stored something else there.
-                    frameVars = ((Microsoft.JScript.StackFrame)(System.Object)engine.ScriptObjectStackTop()).localVars;
+                    frameVars = ((Microsoft.JScript.StackFrame)engine.ScriptObjectStackTop()).localVars;
                     oSender = frameVars[0];
                     oArgs = ((System.ComponentModel.DoWorkEventArgs)(frameVars[1]));
                     sEvent = frameVars[2];
@@ -611,7 +611,7 @@ namespace Brinotia {
                     // "MyWork" it evaluates "MyWork(sEvent, oSender, oArgs)". The names resolve
                     // through the frame slots, which is why they are written just before the eval.
                     sCode = Microsoft.JScript.Convert.ToString(this.Handler, true) + "(sEvent, oSender, oArgs)";
-                    System.Object[] frameVars = ((Microsoft.JScript.StackFrame)(System.Object)engine.ScriptObjectStackTop()).localVars;
+                    System.Object[] frameVars = ((Microsoft.JScript.StackFrame)engine.ScriptObjectStackTop()).localVars;
                     frameVars[0] = oSender;
                     frameVars[1] = oArgs;
                     frameVars[2] = sEvent;
@@ -620,7 +620,7 @@ namespace Brinotia {
                     frameVars[5] = bResult;
                     frameVars[6] = sCode;
                     System.Object value = Microsoft.JScript.Eval.JScriptEvaluate(sCode, engine);
-                    frameVars = ((Microsoft.JScript.StackFrame)(System.Object)engine.ScriptObjectStackTop()).localVars;
+                    frameVars = ((Microsoft.JScript.StackFrame)engine.ScriptObjectStackTop()).localVars;
                     oSender = frameVars[0];
                     oArgs = ((System.ComponentModel.DoWorkEventArgs)(frameVars[1]));
                     sEvent = frameVars[2];
@@ -633,7 +633,7 @@ namespace Brinotia {
                 }
                 // The final values are written back so the frame holds the same state the script
                 // saw before it is popped.
-                System.Object[] finalVars = ((Microsoft.JScript.StackFrame)(System.Object)engine.ScriptObjectStackTop()).localVars;
+                System.Object[] finalVars = ((Microsoft.JScript.StackFrame)engine.ScriptObjectStackTop()).localVars;
                 finalVars[0] = oSender;
                 finalVars[1] = oArgs;
                 finalVars[2] = sEvent;

@@ -35,8 +35,7 @@ namespace Brinotia {
                 // must match the local fields pushed by EvaluateInFrame, or the call fails to
                 // resolve them.
                 string sCode = (Microsoft.JScript.Convert.ToString(this.Handler, true) + "(sEvent, oSender, oArgs)");
-                object eval = (this.EvaluateInFrame(sCode, sEvent, oSender, oArgs));
-                bResult = eval;
+                bResult = this.EvaluateInFrame(sCode, sEvent, oSender, oArgs);
             }
         }
         
@@ -69,8 +68,7 @@ namespace Brinotia {
             object bResult = false;
             if (Microsoft.JScript.Convert.ToBoolean(bHandler)) {
                 string sCode = (Microsoft.JScript.Convert.ToString(this.Handler, true) + "(sEvent, oSender, oArgs)");
-                object eval = (this.EvaluateInFrame(sCode, sEvent, oSender, oArgs));
-                bResult = eval;
+                bResult = this.EvaluateInFrame(sCode, sEvent, oSender, oArgs);
             }
         }
         
@@ -97,8 +95,7 @@ namespace Brinotia {
             object bResult = false;
             if (Microsoft.JScript.Convert.ToBoolean(bHandler)) {
                 string sCode = (Microsoft.JScript.Convert.ToString(this.Handler, true) + "(sEvent, oSender, oArgs)");
-                object eval = (this.EvaluateInFrame(sCode, sEvent, oSender, oArgs));
-                bResult = eval;
+                bResult = this.EvaluateInFrame(sCode, sEvent, oSender, oArgs);
             }
         }
         

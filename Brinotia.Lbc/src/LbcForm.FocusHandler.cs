@@ -22,7 +22,7 @@ namespace Brinotia
         [Microsoft.JScript.JSFunction(Microsoft.JScript.JSFunctionAttributeEnum.HasStackFrame)]
         public virtual void HandleGotFocus(object oSender, System.EventArgs oArgs)
         {
-            object sEvent = default(object), bHandler = default(object), error = default(object), bResult = default(object), sCode = default(object), sText = default(object);
+            object sEvent = null, bHandler = null, error = null, bResult = null, sCode = null, sText = null;
             // Each slot index here must match the index used when locals are copied into and out
             // of localVars below. "e:4" is the catch variable.
             Microsoft.JScript.StackFrame.PushStackFrameForMethod(this, new Microsoft.JScript.JSLocalField[] { new Microsoft.JScript.JSLocalField("oSender", typeof(object).TypeHandle, 0), new Microsoft.JScript.JSLocalField("oArgs", typeof(System.EventArgs).TypeHandle, 1), new Microsoft.JScript.JSLocalField("sEvent", typeof(object).TypeHandle, 2), new Microsoft.JScript.JSLocalField("bHandler", typeof(object).TypeHandle, 3), new Microsoft.JScript.JSLocalField("e:4", typeof(object).TypeHandle, 4), new Microsoft.JScript.JSLocalField("bResult", typeof(object).TypeHandle, 5), new Microsoft.JScript.JSLocalField("sCode", typeof(object).TypeHandle, 6), new Microsoft.JScript.JSLocalField("sText", typeof(object).TypeHandle, 7) }, ((Microsoft.JScript.INeedEngine)this).GetEngine());

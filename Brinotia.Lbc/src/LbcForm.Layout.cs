@@ -54,7 +54,7 @@ namespace Brinotia
 			object sReturn=sText;
 			LateBinding IndexOfCall=new LateBinding("IndexOf");
 			IndexOfCall.obj=Convert.ToObject(sText,Engine);
-			if(new Equality(53).EvaluateEquality(IndexOfCall.Call(new object[]{"&"},false,false,Engine),(object)(-1))) {
+			if(new Equality((int)JSToken.Equal).EvaluateEquality(IndexOfCall.Call(new object[]{"&"},false,false,Engine),-1)) {
 				sReturn=Plus.DoOp("&",sText);
 			}
 			return sReturn;
@@ -119,7 +119,7 @@ namespace Brinotia
 			for(int i=0; i<lst.Items.Count; i++) {
 				if(Convert.ToBoolean(Pick(aSelect,Support.GetItemData(lst,i)),true)) lst.SetItemChecked(i,true);
 			}
-			if(new Relational(60).EvaluateRelational(iIndex,0)>=0 && lst.Items.Count!=0) {
+			if(new Relational((int)JSToken.GreaterThanEqual).EvaluateRelational(iIndex,0)>=0 && lst.Items.Count!=0) {
 				lst.SelectedIndex=(int)Convert.Coerce2(iIndex,TypeCode.Int32,false);
 			}
 			NameAfterLabel(lst,"CheckedListBox_");
@@ -138,7 +138,7 @@ namespace Brinotia
 			for(int i=0; i<lst.Items.Count; i++) {
 				if(Convert.ToBoolean(Pick(aSelect,Support.GetItemData(lst,i)),true)) lst.SetSelected(i,true);
 			}
-			if(new Relational(60).EvaluateRelational(iIndex,0)>=0 && lst.Items.Count!=0) {
+			if(new Relational((int)JSToken.GreaterThanEqual).EvaluateRelational(iIndex,0)>=0 && lst.Items.Count!=0) {
 				lst.TopIndex=(int)Convert.Coerce2(iIndex,TypeCode.Int32,false);
 			}
 			NameAfterLabel(lst,"ListBox_");
@@ -323,7 +323,7 @@ namespace Brinotia
 			if(!Convert.ToBoolean(aItems,true)) aItems=Engine.GetOriginalArrayConstructor().ConstructArray(new object[0]);
 			LateBinding ItemCount=new LateBinding("length");
 			ItemCount.obj=Convert.ToObject(aItems,Engine);
-			for(int i=0; new Relational(58).EvaluateRelational(i,ItemCount.GetNonMissingValue())<0; i++) {
+			for(int i=0; new Relational((int)JSToken.LessThan).EvaluateRelational(i,ItemCount.GetNonMissingValue())<0; i++) {
 				Support.SetItemData(lst,lst.Items.Add(Pick(aItems,i)),i);
 			}
 			lst.Sorted=Convert.ToBoolean(bSort,true);

@@ -14,7 +14,7 @@ namespace Brinotia
 	{
 		public object Dialog=false;
 		public object MainPanel=System.DBNull.Value;
-		public OrderedDictionary Names=(OrderedDictionary)(new OrderedDictionary());
+		public OrderedDictionary Names=new OrderedDictionary();
 		/// <summary>
 		/// Each initializer creates its own engine. FocusStatus starts as an empty JScript object
 		/// and IndexStatus as an empty JScript array.
@@ -170,7 +170,7 @@ namespace Brinotia
 			InputBox=AddTextBox(sText);
 			// Masking applies only when a caption was given and the label's generated name ends in
 			// "Password". A box added without a label is never masked.
-			if(Convert.ToBoolean((object)Label,true) && Label.Name.EndsWith("Password")) {
+			if(Convert.ToBoolean(Label,true) && Label.Name.EndsWith("Password")) {
 				InputBox.UseSystemPasswordChar=true;
 			}
 			return InputBox;
@@ -354,7 +354,7 @@ namespace Brinotia
 		/// Returns JScript source text for the two constructors, matching what the C# constructors
 		/// do.
 		/// </summary>
-		public static string MetaData() {
+		public static string ConstructorSource() {
 			return "function LbcForm() {\r\n// Instantiate an LbcForm\r\n\r\nthis(null, null, null)\r\n}\nfunction LbcForm(sTitle, sHandler, dFocusStatus) {\r\n// Instantiate an LbcForm, passing values for its title, event handler, and status messages\r\n\r\nthis.Init(sTitle, sHandler, dFocusStatus)\r\n}";
 		}
 
@@ -417,7 +417,7 @@ namespace Brinotia
 			return Newbie;
 		}
 
-		public static string MethodData7() {
+		public static string InitSource() {
 			// Returns JScript source text for Init that mirrors the C# body above.
 			return "function Init(sTitle, sHandler, dFocusStatus) {\r\n// Initialize an LbcForm\r\n\r\nthis.SuspendLayout()\r\nif (!sTitle) var sTitle = ''\r\nif (!sHandler) var sHandler = null\r\nif (!dFocusStatus) var dFocusStatus = null\r\nthis.Text = sTitle\r\nif (sHandler) this.Handler = sHandler\r\nif (dFocusStatus) this.FocusStatus = dFocusStatus\r\n\r\nthis.MainMenuStrip = CreateMainMenu()\r\nthis.Controls.Add(this.MainMenuStrip)\r\nthis.MainPanel = CreateVerticalPanel()\r\nthis.MainPanel.Dock = DockStyle.Fill\r\nthis.Controls.Add(this.MainPanel)\r\nthis.AddBand()\r\n}";
 		}

@@ -89,8 +89,7 @@ namespace Brinotia {
             LateBinding value = new LateBinding("Value");
             object oPB = this.Names["ProgressBar_"];
             value.obj = Microsoft.JScript.Convert.ToObject(oPB, ((Microsoft.JScript.INeedEngine)this).GetEngine());
-            decimal nReturn = ((decimal)(Microsoft.JScript.Convert.Coerce2(value.GetNonMissingValue(), System.TypeCode.Decimal, false)));
-            return nReturn;
+            return (decimal)Microsoft.JScript.Convert.Coerce2(value.GetNonMissingValue(), System.TypeCode.Decimal, false);
         }
         
         public static string GetValueSource() {
