@@ -14,7 +14,7 @@ public class InteractiveConsoleScope
 	public static object bContinue = false;
 	public static object bQuit = false;
 	public static object sInput = "";
-	public static object DbNullValue = DBNull.Value;
+	public static object we = DBNull.Value;
 	// The members doc looks up by name: public, instance and static.
 	public static object iBindingFlags = (int)(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
 

@@ -33,9 +33,9 @@ public partial class Program : INeedEngine
 	/// Compiled counterpart of InputScript. The echoed line is the prompt followed by the typed
 	/// text, appended to sLog only while bLog is true.
 	/// </summary>
-	public static Object input() { Object sReturn, sText, oResult; sReturn = Console.ReadLine(); sText = String.Concat(Microsoft.JScript.Convert.ToString(InteractiveConsoleScope.sPrompt, true), Microsoft.JScript.Convert.ToString(sReturn, true)); if (Microsoft.JScript.Convert.ToBoolean(InteractiveConsoleScope.bLog, true)) { File.AppendAllText(Microsoft.JScript.Convert.ToString(InteractiveConsoleScope.sLog, true), (Microsoft.JScript.Convert.ToString(sText, true) + "\r\n")); }
+	public static Object input() { Object sReturn, sText; sReturn = Console.ReadLine(); sText = String.Concat(Microsoft.JScript.Convert.ToString(InteractiveConsoleScope.sPrompt, true), Microsoft.JScript.Convert.ToString(sReturn, true)); if (Microsoft.JScript.Convert.ToBoolean(InteractiveConsoleScope.bLog, true)) { File.AppendAllText(Microsoft.JScript.Convert.ToString(InteractiveConsoleScope.sLog, true), (Microsoft.JScript.Convert.ToString(sText, true) + "\r\n")); }
 	// History only grows here. Every input line is appended with CRLF and nothing trims it.
-	InteractiveConsoleScope.sHistory = Plus.DoOp((Object)Microsoft.JScript.Convert.ToString(InteractiveConsoleScope.sHistory, true), (Object)(Microsoft.JScript.Convert.ToString(sText, true) + "\r\n")); oResult = sReturn; return (System.Object)oResult; }
+	InteractiveConsoleScope.sHistory = Plus.DoOp(Microsoft.JScript.Convert.ToString(InteractiveConsoleScope.sHistory, true), Microsoft.JScript.Convert.ToString(sText, true) + "\r\n"); return sReturn; }
 	public static string InputScript() { return "static function input() {\r\nvar sReturn = Console.ReadLine();\r\nvar sText = sPrompt.concat(sReturn);\r\nif (bLog) File.AppendAllText(sLog, sText + \"\\r\\n\");\r\nsHistory += sText + \"\\r\\n\";\r\nreturn sReturn;\r\n}"; }
 	/// <summary>
 	/// Values whose ToString throws are dropped silently. Log and history receive the whole text

@@ -14,7 +14,7 @@ public partial class Program : INeedEngine
 	{
 		try {
 			// Initialize the objects 
-			InteractiveConsoleScope.DbNullValue = Activator.CreateInstance(Type.GetTypeFromProgID("WindowEyes.Application"));
+			InteractiveConsoleScope.we = Activator.CreateInstance(Type.GetTypeFromProgID("WindowEyes.Application"));
 		}
 		catch (Exception) {
 			output("Error!");

@@ -56,8 +56,6 @@ public class ScriptRunnerScope : Microsoft.JScript.GlobalScope {
     Microsoft.JScript.LateBinding readAllTextBinding = new Microsoft.JScript.LateBinding("ReadAllText", 
         null);
     Program.Main();
-    Microsoft.JScript.LateBinding initCall = initBinding;
-    Microsoft.JScript.LateBinding initTarget = initBinding;
     // Looks in the current script scope for a member named Lbc first. Only when none exists does
     // it fall back to the Brinotia.Lbc type, so a script-level Lbc takes precedence.
     System.Object initOwner = ((Microsoft.JScript.IActivationObject)this.engine.ScriptObjectStackTop()).GetMemberValue("Lbc", 
@@ -65,23 +63,19 @@ public class ScriptRunnerScope : Microsoft.JScript.GlobalScope {
     if (Microsoft.JScript.Binding.IsMissing(initOwner)) {
       initOwner = typeof(Brinotia.Lbc);
     }
-    initTarget.obj = Microsoft.JScript.Convert.ToObject(initOwner, this.engine);
+    initBinding.obj = Microsoft.JScript.Convert.ToObject(initOwner, this.engine);
     // Init takes no arguments and runs before CodeFile is read, because the file name is only
     // taken after it.
-    initCall.Call(new System.Object[0], false, 
+    initBinding.Call(new System.Object[0], false, 
         false, this.engine);
-    Microsoft.JScript.LateBinding codeFileCall = codeFileBinding;
-    Microsoft.JScript.LateBinding codeFileTarget = codeFileBinding;
     System.Object codeFileOwner = ((Microsoft.JScript.IActivationObject)this.engine.ScriptObjectStackTop()).GetMemberValue("Lbc", 
         0);
     if (Microsoft.JScript.Binding.IsMissing(codeFileOwner)) {
       codeFileOwner = typeof(Brinotia.Lbc);
     }
-    codeFileTarget.obj = Microsoft.JScript.Convert.ToObject(codeFileOwner, this.engine);
+    codeFileBinding.obj = Microsoft.JScript.Convert.ToObject(codeFileOwner, this.engine);
     // CodeFile is read as a member value, not invoked as a method.
-    sFile = codeFileCall.GetNonMissingValue();
-    Microsoft.JScript.LateBinding readAllTextCall = readAllTextBinding;
-    Microsoft.JScript.LateBinding readAllTextTarget = readAllTextBinding;
+    sFile = codeFileBinding.GetNonMissingValue();
     // This uses the same scope-first lookup as Lbc, so a script-level File would be used instead
     // of System.IO.File.
     System.Object fileOwner = ((Microsoft.JScript.IActivationObject)this.engine.ScriptObjectStackTop()).GetMemberValue("File", 
@@ -89,8 +83,8 @@ public class ScriptRunnerScope : Microsoft.JScript.GlobalScope {
     if (Microsoft.JScript.Binding.IsMissing(fileOwner)) {
       fileOwner = typeof(System.IO.File);
     }
-    readAllTextTarget.obj = Microsoft.JScript.Convert.ToObject(fileOwner, this.engine);
-    sText = readAllTextCall.Call(new System.Object[] {
+    readAllTextBinding.obj = Microsoft.JScript.Convert.ToObject(fileOwner, this.engine);
+    sText = readAllTextBinding.Call(new System.Object[] {
                       sFile}, false, false, this.engine);
     // The text is evaluated in this same engine so the namespaces imported above are in scope.
     // Whatever the script yields is discarded, and null is always returned.
