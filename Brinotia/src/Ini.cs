@@ -125,8 +125,7 @@ namespace Brinotia
             }
             var sResult = sb.ToString().Trim();
             if (sResult.Length == 0) return a;
-            var a2 = sResult.Split('\n');
-            return a2;
+            return sResult.Split('\n');
         }
 
         public static string[] ReadSections(string sFile)

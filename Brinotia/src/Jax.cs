@@ -5,7 +5,7 @@ using Microsoft.JScript.Vsa;
 namespace Brinotia
 {
 	/// <summary>
-	/// JScript helpers the other parts call.
+	/// JScript helpers that LbcForm and JaxWebBrowser call.
 	/// </summary>
 	public static class Jax
 	{
