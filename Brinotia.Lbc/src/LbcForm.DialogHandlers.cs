@@ -102,11 +102,10 @@ namespace Brinotia {
                     }
                     catch (System.Exception exception) {
                         error = Microsoft.JScript.Try.JScriptExceptionValue(exception, engine);
-                        System.String title = "Error";
                         descriptionGetter.obj = Microsoft.JScript.Convert.ToObject(error, engine);
                         // The error's JScript Description is shown and the dialog stays open,
                         // while Result keeps its earlier value.
-                        Lbc.DialogShow(title, descriptionGetter.GetNonMissingValue());
+                        Lbc.DialogShow("Error", descriptionGetter.GetNonMissingValue());
                         return;
                     }
                 }
